@@ -1,7 +1,5 @@
 using Newtonsoft.Json;
 
-using KnightModal;
-using KnightCommon;
 using System.Management;
 
 namespace DAL

@@ -241,7 +241,7 @@ namespace DAL
         /// <param name="method"></param>
         /// <param name="dcParams"></param>
         /// <returns></returns>
-        public T GetData<T>(string method, Dictionary<string, string> dcParams)
+        public T GetData<T>(string method, Dictionary<string, string> dcParams = null)
             where T : CallResult
         {
             string url = getMethodUrl(method, dcParams);

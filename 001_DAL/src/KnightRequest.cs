@@ -136,7 +136,7 @@ namespace DAL
         /// <param name="method"></param>
         /// <param name="dcParams"></param>
         /// <returns></returns>
-        public static T GetData<T>(string method, Dictionary<string, string> dcParams)
+        public static T GetData<T>(string method, Dictionary<string, string> dcParams = null)
             where T : Model.CallResult
         {
             string url = getMethodUrl(method, dcParams);

@@ -44,7 +44,7 @@ namespace DAL
                                     name = ppp.name,
                                     price = ppp.price,
                                     minutes = ppp.minutes,
-                                    type = ppp.type > 0 ? ProjectTypes.Queue : ProjectTypes.Folder,
+                                    type = ppp.type > 0 ? ProjectTypes.AppointmentProject : ProjectTypes.Node,
                                     parentName = pp.name,
                                     maxBalanceRate = pp.maxBalanceRate,
                                     limitOneself = pp.limitOneself
@@ -56,7 +56,7 @@ namespace DAL
                         name = pp.name,
                         price = pp.price,
                         minutes = pp.minutes,
-                        type = pp.type > 0 ? ProjectTypes.Queue : ProjectTypes.Folder,
+                        type = pp.type > 0 ? ProjectTypes.AppointmentProject : ProjectTypes.Node,
                         maxBalanceRate = pp.maxBalanceRate,
                         limitOneself = pp.limitOneself
                     }));
@@ -93,7 +93,7 @@ namespace DAL
                 paymentId = (int)payId,
                 subTypeId = subTypeId,
                 subTypeName = subTypeName,
-                paymentStatus = (int)PayStatus.Paid,
+                paymentStatus = (int)PayStatus.Pay,
                 paymentTime = paymentTime,
                 payAmount = payAmount,
                 tradeNo = tradeNo ?? "",
@@ -105,7 +105,7 @@ namespace DAL
             // The status is set from the running total. Paying 60 and then 40 on a 100 order gives
             // InPayment after the first call and Completed after the second. Overpaying also
             // counts as Completed.
-            order.orderStatus = (int)(realAmount >= order.pay_amount ? OrderStatus.Completed : OrderStatus.InPayment);
+            order.orderStatus = (int)(realAmount >= order.pay_amount ? OrderStatus.Pay : OrderStatus.PartPay);
             order.real_amount = realAmount;
             // Clearing synch marks the order as changed since the last upload, so UpdateOrder
             // picks it up again and sends it to the central server.
@@ -113,7 +113,7 @@ namespace DAL
             entity.SaveChanges();
 
             //马匹\教练锁定投注
-            bool flag = order.orderStatus == (int)OrderStatus.Completed && entity.Order_Projects
+            bool flag = order.orderStatus == (int)OrderStatus.Pay && entity.Order_Projects
                 .Count(p => p.orderid == order.id && (p.project_type == (int)ProjectTypes.Horse || p.project_type == (int)ProjectTypes.Coach) && p.online) > 0;
             // The context is disposed before the remote lock call and the background upload. Both
             // work only from values already loaded into the order object.
@@ -132,7 +132,7 @@ namespace DAL
                 }
             }
 
-            if (order.orderStatus == (int)OrderStatus.Completed)
+            if (order.orderStatus == (int)OrderStatus.Pay)
             {
                 // The upload runs on a background task and its result is not awaited. If it fails,
                 // the order keeps synch false and is sent again by a later UpdateOrder call with
@@ -187,13 +187,13 @@ namespace DAL
                 // partial refund leaves InPayment or Completed as it was.
                 if (pays.Count(p => p.paymentStatus == (int)PayStatus.Refunded) == pays.Length)
                 {
-                    if (order.orderStatus == (int)OrderStatus.InPayment)
+                    if (order.orderStatus == (int)OrderStatus.PartPay)
                     {
-                        order.orderStatus = (int)OrderStatus.UnPayment;
+                        order.orderStatus = (int)OrderStatus.UnPay;
                     }
-                    else if (order.orderStatus == (int)OrderStatus.Completed)
+                    else if (order.orderStatus == (int)OrderStatus.Pay)
                     {
-                        order.orderStatus = (int)OrderStatus.Canceled;
+                        order.orderStatus = (int)OrderStatus.Refunded;
                     }
                 }
             }
@@ -202,7 +202,7 @@ namespace DAL
 
             // Only an order that reaches Canceled is pushed to the server here. UnPayment orders
             // are not among the statuses that UpdateOrder sends.
-            if (order.orderStatus == (int)OrderStatus.Canceled)
+            if (order.orderStatus == (int)OrderStatus.Refunded)
             {
                 Task.Factory.StartNew(() => UpdateOrder(order.id));
             }
@@ -248,7 +248,7 @@ namespace DAL
                     var tommorrow = today.AddDays(1);
                     // Before balancing, totals are built live: Completed and Canceled orders
                     // created today, plus detail rows not yet attached to a balance.
-                    var orderIds = entity.OrderInfo.Where(p => (p.orderStatus == (int)OrderStatus.Completed || p.orderStatus == (int)OrderStatus.Canceled) && p.create_on >= today && p.create_on < tommorrow).Select(p => p.id).ToArray();
+                    var orderIds = entity.OrderInfo.Where(p => (p.orderStatus == (int)OrderStatus.Pay || p.orderStatus == (int)OrderStatus.Refunded) && p.create_on >= today && p.create_on < tommorrow).Select(p => p.id).ToArray();
                     var details = entity.OrderBalanceDetail.Where(p => p.create_on >= today && p.create_on < tommorrow && p.balanceId == null).ToArray();
                     var payid = (int)PayID.Cash;
                     var payments = orderIds.Join(entity.OrderPayment.Where(p => p.paymentId == payid), id => id, op => op.orderId, (id, op) => op).ToArray();
@@ -280,10 +280,10 @@ namespace DAL
 
                     cashIncome = balanceDetails.Where(p => p.payId == (int)DAL.Model.PayID.Cash).Sum(p => p.income),
                     cashExpense = balanceDetails.Where(p => p.payId == (int)DAL.Model.PayID.Cash).Sum(p => p.expense),
-                    onlineIncome = balanceDetails.Where(p => p.payId != (int)DAL.Model.PayID.Cash && p.payId != (int)DAL.Model.PayID.Member).Sum(p => p.income),
-                    onlineExpense = balanceDetails.Where(p => p.payId != (int)DAL.Model.PayID.Cash && p.payId != (int)DAL.Model.PayID.Member).Sum(p => p.expense),
-                    memberIncome = balanceDetails.Where(p => p.payId == (int)DAL.Model.PayID.Member).Sum(p => p.income),
-                    memberExpense = balanceDetails.Where(p => p.payId == (int)DAL.Model.PayID.Member).Sum(p => p.expense),
+                    onlineIncome = balanceDetails.Where(p => p.payId != (int)DAL.Model.PayID.Cash && p.payId != (int)DAL.Model.PayID.RaceMember).Sum(p => p.income),
+                    onlineExpense = balanceDetails.Where(p => p.payId != (int)DAL.Model.PayID.Cash && p.payId != (int)DAL.Model.PayID.RaceMember).Sum(p => p.expense),
+                    memberIncome = balanceDetails.Where(p => p.payId == (int)DAL.Model.PayID.RaceMember).Sum(p => p.income),
+                    memberExpense = balanceDetails.Where(p => p.payId == (int)DAL.Model.PayID.RaceMember).Sum(p => p.expense),
                     totalIncome = balance.totalIncome,
                     totalExpense = balance.totalExpense,
                     totalCancel = balance.totalCancel,
@@ -330,7 +330,7 @@ namespace DAL
             using (BaseEntities entity = BaseEntities.Create())
             {
                 var dates = entity.OrderBalanceDetail.Where(p => p.balanceId == null && p.create_on < today).Select(p => p.create_on).ToList();
-                dates.AddRange(entity.OrderInfo.Where(p => (p.orderStatus == (int)OrderStatus.Completed || p.orderStatus == (int)OrderStatus.Canceled) && p.balanceId == null && p.create_on < today).Select(p => p.create_on).ToArray());
+                dates.AddRange(entity.OrderInfo.Where(p => (p.orderStatus == (int)OrderStatus.Pay || p.orderStatus == (int)OrderStatus.Refunded) && p.balanceId == null && p.create_on < today).Select(p => p.create_on).ToArray());
                 // Only the calendar date is kept, so several rows from one day give a single
                 // balance.
                 var datesF = dates.Select(p => p.Date).Distinct();
@@ -359,7 +359,7 @@ namespace DAL
             // Only rows with no balanceId are taken, so running this twice for the same date does
             // not count anything twice.
             var details = entity.OrderBalanceDetail.Where(p => p.create_on >= today && p.create_on < tommorrow && p.balanceId == null).ToArray();
-            var orders = entity.OrderInfo.Where(p => (p.orderStatus == (int)OrderStatus.Completed || p.orderStatus == (int)OrderStatus.Canceled) && p.create_on >= today && p.create_on < tommorrow && p.balanceId == null).ToArray();
+            var orders = entity.OrderInfo.Where(p => (p.orderStatus == (int)OrderStatus.Pay || p.orderStatus == (int)OrderStatus.Refunded) && p.create_on >= today && p.create_on < tommorrow && p.balanceId == null).ToArray();
 
             var balanceId = Guid.NewGuid();
             var balance = entity.OrderBalance.Add(new OrderBalance
@@ -440,11 +440,11 @@ namespace DAL
         {
             using (BaseEntities entity = BaseEntities.Create())
             {
-                totalCount = entity.OrderInfo.Count(p => p.orderStatus > (int)OrderStatus.UnPayment);
+                totalCount = entity.OrderInfo.Count(p => p.orderStatus > (int)OrderStatus.UnPay);
                 // Pages start at 1. pageIndex 2 with pageSize 20 skips the 20 newest orders.
                 // Orders at UnPayment or below are left out, so they also do not count toward
                 // totalCount.
-                var orders = entity.OrderInfo.Where(p => p.orderStatus > (int)OrderStatus.UnPayment).OrderByDescending(p => p.create_on).Skip((pageIndex - 1) * pageSize).Take(pageSize)
+                var orders = entity.OrderInfo.Where(p => p.orderStatus > (int)OrderStatus.UnPay).OrderByDescending(p => p.create_on).Skip((pageIndex - 1) * pageSize).Take(pageSize)
                     .GroupJoin(entity.Order_Projects, o => o.id, p => p.orderid, (o, projects) => new { order = o, projects = projects }).ToArray();
                 return orders.Select(p => new OrderList
                 {
@@ -552,7 +552,7 @@ namespace DAL
             {
                 using (BaseEntities entity = BaseEntities.Create())
                 {
-                    var orders = entity.OrderInfo.Where(p => p.synch == false && (p.orderStatus == (int)OrderStatus.Completed || p.orderStatus == (int)OrderStatus.Canceled));
+                    var orders = entity.OrderInfo.Where(p => p.synch == false && (p.orderStatus == (int)OrderStatus.Pay || p.orderStatus == (int)OrderStatus.Refunded));
                     if (orderId.HasValue)
                     {
                         orders = orders.Where(p => p.id == orderId.Value);
@@ -719,7 +719,7 @@ namespace DAL
                 {
                     // The join produces one row per paid member payment, so one order can be
                     // visited more than once.
-                    var orderPays = entity.OrderInfo.Where(p => p.orderStatus == (int)OrderStatus.InPayment).Join(entity.OrderPayment.Where(p => p.paymentStatus == (int)PayStatus.Paid && p.paymentId == (int)PayID.Member), o => o.id, pay => pay.orderId, (o, pay) => new { order = o, pay = pay }).ToArray();
+                    var orderPays = entity.OrderInfo.Where(p => p.orderStatus == (int)OrderStatus.PartPay).Join(entity.OrderPayment.Where(p => p.paymentStatus == (int)PayStatus.Pay && p.paymentId == (int)PayID.RaceMember), o => o.id, pay => pay.orderId, (o, pay) => new { order = o, pay = pay }).ToArray();
                     foreach (var orderPay in orderPays)
                     {
                         // Only member payments more than 15 minutes old, on orders still

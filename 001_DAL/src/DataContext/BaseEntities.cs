@@ -8,6 +8,7 @@ namespace DAL.DataContext
     /// <summary>
     /// 马场版基本数据上下文
     /// </summary>
+    [DbConfigurationType(typeof(SQLiteConfiguration))]
     public class BaseEntities : DbContext
     {
         /// <summary>
