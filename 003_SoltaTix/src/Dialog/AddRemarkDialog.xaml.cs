@@ -43,21 +43,16 @@ namespace SoltaTix.Dialog
         public OrderRemark Result { get; private set; }
         private void Commit_Click(object sender, RoutedEventArgs e)
         {
-            KnightRaceRequest gateway = new KnightRaceRequest();
-            var result = gateway.GetData<CallDataResult<OrderRemark>>("OrderRemarkCommit", new Dictionary<string, string>
-            {
-                {"ordercode",_orderDetail.orderNO},
-                {"mobile",tbMobile.Text},
-                {"remark",tbRemark.Text}
-            });
+            var data = App.admin.OrderRemarkCommit(_orderDetail.orderNO, tbMobile.Text, tbRemark.Text);
+            var result = new OrderRemark { id = data.id, ordercode = data.ordercode, mobile = data.mobile, remark = data.remark, creator = data.creator, create_by = data.create_by, create_on = data.create_on };
             using(BaseEntities entities = BaseEntities.Create())
             {
                 // The local row is the object the server returned, not the typed text.
-                entities.OrderRemark.Add(result.data);
+                entities.OrderRemark.Add(result);
                 entities.SaveChanges();
             }
             MessageBox.Show("备注提交成功", "提示", MessageBoxButton.OK);
-            Result = result.data;
+            Result = result;
             // DialogResult is false even on success, so callers must check Result rather than
             // DialogResult.
             DialogResult = false;
