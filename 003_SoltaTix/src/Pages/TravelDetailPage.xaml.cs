@@ -176,7 +176,7 @@ namespace SoltaTix.Pages
 
         TravelDetailResult data;
         int travelId;
-        v_Race_UserInfo user;
+        v_UserInfo user;
 
         public TravelDetailPage(int id, OrderSearchPage parent)
         {
@@ -211,6 +211,7 @@ namespace SoltaTix.Pages
                     tbOrderCode.Text = data.order.ordercode;
                     tbOrderCreate.Text = "预约日期：" + data.order.appointdate.ToString("yyyy-MM-dd");
                     tbUserName.Text = data.travelItinerary.username;
+                    user = data.user;
                     tbUserMobile.Text = user?.mobile;
                     tbHonour.Text = data.honour;
                     panelHonour.Visibility = string.IsNullOrEmpty(data.honour) ? Visibility.Collapsed : Visibility.Visible;
