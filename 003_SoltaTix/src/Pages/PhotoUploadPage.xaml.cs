@@ -168,7 +168,7 @@ namespace SoltaTix.Pages
         private void gifStop()
         {
             gifImage.Visibility = System.Windows.Visibility.Collapsed;
-            gifImage.StartAnimate();
+            gifImage.StopAnimate();
         }
 
         private void Bind(int pageIndex, bool more = false)
