@@ -186,10 +186,10 @@ namespace SoltaTix
             // and add-order pages are created once here and reused. The order entry reuses the
             // shared orderSearchPage.
             Dictionary<string,Tuple<Page,string>> map = new Dictionary<string, Tuple<Page,string>>();
-            map.Add("首页",new Tuple<Page,string>(new HomePage(),"Home"));
             map.Add("课程",new Tuple<Page,string>(new CourseBookSearchPage(),"Order"));
             map.Add("新增订单",new Tuple<Page,string>(new AddOrderPage(),"AddOrder"));
             map.Add("订单",new Tuple<Page,string>(orderSearchPage,"Order"));
+            map.Add("首页",new Tuple<Page,string>(new HomePage(),"Home"));
             map.Add("马匹",new Tuple<Page,string>(new HorseManagerPage(),"Horse"));
             map.Add("会员",new Tuple<Page,string>(new UserManagerPage(),"User"));
             map.Add("照片",new Tuple<Page,string>(new PhotoUploadPage(),"Photo"));
