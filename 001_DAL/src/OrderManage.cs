@@ -46,8 +46,8 @@ namespace DAL
                                     minutes = ppp.minutes,
                                     type = ppp.type > 0 ? ProjectTypes.AppointmentProject : ProjectTypes.Node,
                                     parentName = pp.name,
-                                    maxBalanceRate = pp.maxBalanceRate,
-                                    limitOneself = pp.limitOneself
+                                    maxBalanceRate = ppp.maxBalanceRate,
+                                    limitOneself = ppp.limitOneself
                                 }).ToList()
                         }));
                     node.subNodes.AddRange(p.Where(pp => pp.parentid == node.id && pp.type > 0).Select(pp => new Project()
