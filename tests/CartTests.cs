@@ -37,6 +37,10 @@ namespace Enterprise.Tests
             Assert.Equal(new[] { 6.66M, 6.66M, 6.68M }, cart.Items.Select(i => i.income));
             Assert.Equal(20, cart.totalIncome);
             Assert.All(cart.Items, i => Assert.Equal(1, i.project.discount));
+
+            var order = OrderManage.GetOrderDetail(cart.CreateOrder(Shop.Admin).orderId);
+            Assert.Equal(new[] { 6.66M, 6.66M, 6.68M }, order.projects.Select(p => p.payment).OrderBy(m => m));
+            Assert.Equal(20, order.payAmount);
         }
 
         [Fact]
