@@ -89,10 +89,10 @@ namespace SoltaTix.Pages
         private void bindNavigatePages()
         {
             //导航序列
-            navigateList.Add("日营业报表", new Tuple<Page,string> ( new DetailReportPage(0, this),"DayReport"));
-            // The first argument is the report mode: 0 is day and 1 is month. The export file name
-            // is built from this value.
-            navigateList.Add("月营业报表", new Tuple<Page,string>(new DetailReportPage(1,this) ,"MonthReport"));
+            navigateList.Add("日营业报表", new Tuple<Page,string> ( new DayReportPage(),"DayReport"));
+            // The day page has mode 0 and the month page mode 1. The export file name is built
+            // from this value.
+            navigateList.Add("月营业报表", new Tuple<Page,string>(new MonthReportPage() ,"MonthReport"));
             navigateList.Add("KPI报表", new Tuple<Page, string>(new KPIReportPage(), "KPIReport"));
         }
 
