@@ -21,20 +21,6 @@ namespace DAL.DataContext
             SetProviderServices("System.Data.SQLite", services);
             SetProviderServices("System.Data.SQLite.EF6", services);
             SetProviderFactoryResolver(new FactoryResolver());
-            SetManifestTokenResolver(new ManifestTokenResolver());
-        }
-
-        /// <summary>
-        /// EF 的 SQLite 清单（标记即连接字符串）未写 BinaryGUID 时把 Guid 参数当文本，而连接默认以二进制
-        /// 写入 Guid（BinaryGUID=True），按 id 查询便查不到刚写入的行。此时给清单补上连接的默认值，两边一致。
-        /// </summary>
-        private class ManifestTokenResolver : IManifestTokenResolver
-        {
-            public string ResolveManifestToken(DbConnection connection)
-            {
-                var cs = connection.ConnectionString;
-                return cs.IndexOf("BinaryGUID", System.StringComparison.OrdinalIgnoreCase) >= 0 ? cs : cs + ";BinaryGUID=True";
-            }
         }
 
         private class FactoryResolver : IDbProviderFactoryResolver
