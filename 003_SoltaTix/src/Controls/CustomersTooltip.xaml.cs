@@ -3,9 +3,6 @@ using System.Windows;
 using System.Windows.Controls;
 using LiveCharts;
 using LiveCharts.Wpf;
-using LiveCharts.Helpers;
-using LiveCharts.Definitions.Charts;
-using DAL.Model.CashChart;
 using DAL;
 
 namespace SoltaTix.Controls

@@ -7,7 +7,6 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using SoltaTix.Controls;
 using System.Data.Entity;
-using SoltaTix.Helper;
 
 namespace SoltaTix.Dialog
 {

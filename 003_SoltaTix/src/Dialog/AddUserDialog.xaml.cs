@@ -4,7 +4,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using DAL;
-using SoltaTix.Helper;
 
 namespace SoltaTix.Dialog
 {

@@ -1,10 +1,8 @@
 using System.Windows;
 using System.Windows.Input;
 using System.Windows.Controls;
-using Common.Extensions;
 using DAL;
 using DAL.Model;
-using DAL.ViewModels;
 using DAL.DataContext;
 using System.Windows.Controls.Primitives;
 using System.Collections.ObjectModel;

@@ -16,7 +16,6 @@ using Common;
 using DAL;
 using DAL.Model;
 using SoltaTix.Controls;
-using Microsoft.Runtime.CompilerServices;
 
 namespace SoltaTix.Pages
 {

@@ -3,8 +3,6 @@ using System.Windows.Controls;
 using SoltaTix.Controls;
 using DAL;
 using DAL.Model;
-using SoltaTix.Helper;
-using DAL.Model.Result;
 
 namespace SoltaTix.Pages
 {

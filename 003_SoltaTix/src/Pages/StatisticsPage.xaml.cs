@@ -1,4 +1,3 @@
-using SoltaTix.Models;
 using SoltaTix.Pages.ReportPages;
 using System.Collections.Generic;
 using System.Windows;

@@ -1,6 +1,4 @@
-using SoltaTix.Helper;
 using SoltaTix.Pages.ReportPages;
-using StatisticsServer.Models.ReportModels;
 using System;
 using System.Collections.Generic;
 using System.IO;

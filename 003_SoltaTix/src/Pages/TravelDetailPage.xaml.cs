@@ -12,7 +12,6 @@ using DAL.Model;
 using SoltaTix.Apis;
 using WebRequest;
 using Common;
-using SysCfg = SoltaTix.Utils.SysCfg;
 using System.ComponentModel;
 using SoltaTix.Dialog;
 using System.IO;

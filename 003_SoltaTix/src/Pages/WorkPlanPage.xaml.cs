@@ -5,7 +5,6 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using Microsoft.Runtime.CompilerServices;
 
 namespace SoltaTix.Pages
 {

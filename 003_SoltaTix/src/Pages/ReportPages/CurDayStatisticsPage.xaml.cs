@@ -4,8 +4,6 @@ using DAL;
 using SoltaTix.Pages.ReportDetailPages;
 using LiveCharts;
 using LiveCharts.Configurations;
-using LiveCharts.Defaults;
-using LiveCharts.Wpf;
 using System.Runtime.CompilerServices;
 using System.Security.Cryptography;
 using System.Windows.Controls;

@@ -1,6 +1,4 @@
 using DAL.Model;
-using DAL.Services;
-using SoltaTix.Helper;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Threading;
