@@ -30,6 +30,12 @@ namespace DAL.Model
         /// This value is 4, the same number as PayStatus.Refunded.
         /// </summary>
         [Description("已退款")]
-        Refunded = 4
+        Refunded = 4,
+
+        /// <summary>
+        /// A paid order whose ticket was printed; the order dialog treats it like Pay for refunds.
+        /// </summary>
+        [Description("已打印")]
+        已打印 = 5
     }
 }

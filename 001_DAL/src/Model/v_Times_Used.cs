@@ -72,5 +72,16 @@ namespace DAL.Model
         public int usedType { get ; set ; }
 
         public string noticeMsg => "";
+
+        /// <summary>
+        /// 使用类型的取值
+        /// </summary>
+        public enum UsedType
+        {
+            /// <summary>
+            /// 已预约（收银锁定时段）
+            /// </summary>
+            SCHEDULED = 1
+        }
     }
 }
