@@ -37,7 +37,7 @@ namespace SoltaTix
 			catch (System.Net.WebException ex)
 			{
 				LogManager.GetCurrentClassLogger().Error(ex, "LoginAsync网络异常");
-                if (string.IsNullOrEmpty(UserManage.Login(this.txtUsername.Text, this.txtPassword.Password)))
+                if (UserManage.Login(this.txtUsername.Text, this.txtPassword.Password) != null)
                 {
                     MessageBox.Show("网络异常,请稍后重试.", "登录失败", MessageBoxButton.OK, MessageBoxImage.Hand); 
                 }

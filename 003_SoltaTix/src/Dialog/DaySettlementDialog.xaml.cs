@@ -15,7 +15,7 @@ namespace SoltaTix.Dialog
     public partial class DaySettlementDialog : BaseDialog
     {
         /// <summary>
-        /// Filled by GetBalance through ref; true once today has been settled.
+        /// Filled by GetBalance through out; true once today has been settled.
         /// </summary>
         private bool balanced;
         private DAL.Model.DialyBalance data;
@@ -28,7 +28,7 @@ namespace SoltaTix.Dialog
             tbUserName.Text = App.admin.realName;
 
             //获取统计数据
-            data = OrderManage.GetBalance(ref balanced);
+            data = OrderManage.GetBalance(out balanced);
 
             tbOrderNumber.Text = data.orderNumber.ToString();
             tbPrintNumber.Text = data.printNumber.ToString();
@@ -63,7 +63,7 @@ namespace SoltaTix.Dialog
                     OrderManage.DialyBalance(App.admin);
                     // Reload after settling so balanced and data describe the settlement just made
                     // before printing.
-                    data = OrderManage.GetBalance(ref balanced);
+                    data = OrderManage.GetBalance(out balanced);
 
                     PrintHelper.OpenCash();
                     print();

@@ -33,8 +33,8 @@ namespace SoltaTix.Pages
         public OrderSearchPage()
         {
             InitializeComponent();
-            _startDate = dpStartDate.SelectedDate = DateTime.Now.Date;
-            _endDate = dpEndDate.SelectedDate = DateTime.Now.Date;
+            dpStartDate.SelectedDate = _startDate = DateTime.Now.Date;
+            dpEndDate.SelectedDate = _endDate = DateTime.Now.Date;
             radioTravelType.ItemsSource = ocTravelType;
             radioStatus.ItemsSource = ocStatus;
             Items.ItemsSource = itemSource;
@@ -46,8 +46,8 @@ namespace SoltaTix.Pages
         /// </summary>
         public void Init()
         {
-            _startDate = dpStartDate.SelectedDate = DateTime.Now.Date;
-            _endDate = dpEndDate.SelectedDate = DateTime.Now.Date;
+            dpStartDate.SelectedDate = _startDate = DateTime.Now.Date;
+            dpEndDate.SelectedDate = _endDate = DateTime.Now.Date;
             rbToday.IsChecked = true;
             ocTravelType[0].isChecked = true;
             ocStatus[0].isChecked = true;
@@ -185,8 +185,8 @@ namespace SoltaTix.Pages
                 // A non-empty keyword widens the range to the whole current calendar year. For
                 // example, in 2024 the range runs from 1 Jan to 1 Jan 2025 minus one day, which is
                 // 31 Dec 2024. Type and status are also reset to "all".
-                _startDate = dpStartDate.SelectedDate = new DateTime(DateTime.Today.Year, 1, 1);
-                _endDate = dpEndDate.SelectedDate = _startDate.AddYears(1).AddDays(-1);
+                dpStartDate.SelectedDate = _startDate = new DateTime(DateTime.Today.Year, 1, 1);
+                dpEndDate.SelectedDate = _endDate = _startDate.AddYears(1).AddDays(-1);
                 // Clears the quick-date buttons, since the range no longer matches any of them.
                 rbToday.IsChecked = rbYesterday.IsChecked = rbLast7.IsChecked = false;
                 ocTravelType[0].isChecked = true;
@@ -242,8 +242,8 @@ namespace SoltaTix.Pages
             // Click also fires when the button is already checked; only a checked state reloads.
             if (rbToday.IsChecked == true)
             {
-                _startDate = dpStartDate.SelectedDate = DateTime.Now.Date;
-                _endDate = dpEndDate.SelectedDate = DateTime.Now.Date;
+                dpStartDate.SelectedDate = _startDate = DateTime.Now.Date;
+                dpEndDate.SelectedDate = _endDate = DateTime.Now.Date;
                 _pageIndex = 1;
                 Bind();
             }
@@ -253,8 +253,8 @@ namespace SoltaTix.Pages
         {
             if (rbYesterday.IsChecked == true)
             {
-                _startDate = dpStartDate.SelectedDate = DateTime.Now.Date.AddDays(-1);
-                _endDate = dpEndDate.SelectedDate = DateTime.Now.Date.AddDays(-1);
+                dpStartDate.SelectedDate = _startDate = DateTime.Now.Date.AddDays(-1);
+                dpEndDate.SelectedDate = _endDate = DateTime.Now.Date.AddDays(-1);
                 _pageIndex = 1;
                 Bind();
             }
@@ -265,8 +265,8 @@ namespace SoltaTix.Pages
             if (rbLast7.IsChecked == true)
             {
                 // Today minus 7 through today is eight calendar days inclusive.
-                _startDate = dpStartDate.SelectedDate = DateTime.Now.Date.AddDays(-7);
-                _endDate = dpEndDate.SelectedDate = DateTime.Now.Date;
+                dpStartDate.SelectedDate = _startDate = DateTime.Now.Date.AddDays(-7);
+                dpEndDate.SelectedDate = _endDate = DateTime.Now.Date;
                 _pageIndex = 1;
                 Bind();
             }
