@@ -116,7 +116,7 @@ namespace SoltaTix.Apis
             {
                 orderNo = orderDetail.orderNO,
                 machineName = Dns.GetHostName(),
-                number = GetPrintNumber(orderDetail.orderId, CategoryType.bet),
+                number = GetPrintNumber(orderDetail.orderId, CategoryType.Local),
                 racename = KnightRaceRequest.raceInfo.name,
                 mobile = KnightRaceRequest.raceInfo.mobile,
                 projects = orderDetail.projects.GroupBy(p => new { p.projectId, p.type, p.online }).Select(p =>
@@ -174,7 +174,7 @@ namespace SoltaTix.Apis
                 canceled = canceled,
                 orderNo = orderNO,
                 machineName = Dns.GetHostName(),
-                number = GetPrintNumber(id.Int2Guid(), CategoryType.travel),
+                number = GetPrintNumber(id.Int2Guid(), CategoryType.Online),
                 racename = KnightRaceRequest.raceInfo.name,
                 mobile = KnightRaceRequest.raceInfo.mobile,
                 projects = projects,
@@ -187,10 +187,10 @@ namespace SoltaTix.Apis
         }
 
         /// <summary>
-        /// Course tickets are numbered under CategoryType.travel, so a course id and a travel id
+        /// Course tickets are numbered under CategoryType.Online, so a course id and a travel id
         /// that map to the same Guid share one ticket number.
         /// </summary>
-        public static void PrintCourse(int id, string orderNO, decimal price, ICourseTimeInfo[] courses, Tuple<string, decimal, decimal>[] realpayMethod, bool twice, bool canceled = false)
+        public static void PrintCourse(int id, string orderNO, decimal price, ICourseTimeInfo[] courses, Tuple<string, decimal, decimal>[] realpayMethod = null, bool twice = false, bool canceled = false)
         {
             // 打印程序
             var printName = GetPrintName();
@@ -203,7 +203,7 @@ namespace SoltaTix.Apis
                 canceled = canceled,
                 orderNo = orderNO,
                 machineName = Dns.GetHostName(),
-                number = GetPrintNumber(id.Int2Guid(), CategoryType.travel),
+                number = GetPrintNumber(id.Int2Guid(), CategoryType.Online),
                 racename = KnightRaceRequest.raceInfo.name,
                 mobile = KnightRaceRequest.raceInfo.mobile,
                 courses = courses,
@@ -310,7 +310,7 @@ namespace SoltaTix.Apis
                 // Numbers restart each calendar day: the maximum is taken only over rows dated
                 // today, so the first ticket of a day gets 0 + 1 = 1.
                 var today = DateTime.Now.Date;
-                // The maximum spans every category for today, so bet, travel and other tickets
+                // The maximum spans every category for today, so local, online and other tickets
                 // share one daily sequence. With numbers 1, 2 and 5 stored today, the next ticket
                 // gets 6.
                 var exists = dataContext.PrintNumber.Where(p => p.date == today).Select(p => p.number).ToArray();

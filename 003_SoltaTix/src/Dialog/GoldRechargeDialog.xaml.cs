@@ -83,7 +83,7 @@ namespace SoltaTix.Dialog
             if (p == null) return null;
             try
             {
-                return App.admin.CreateOrder(userId, OrderType.RECHARGE, new b<int>(p.id));
+                return App.admin.CreateOrder(userId, OrderType.RaceBalanceRecharge, new { rechargeid = p.id });
             }
             catch (Exception ex)
             {
@@ -113,8 +113,8 @@ namespace SoltaTix.Dialog
                     // The local balance log is written only after the payout call returns; a throw
                     // skips it.
                     App.admin.CashPayout(result.orderid);
-                    OrderManage.CreateBalanceLog(App.admin, result.orderid.Int2Guid(), OnlineOperates.HANDLE, CategoryType.INCOME,
-                        OrderType.RECHARGE, PayID.CASH, result.amount, 0, 0, 0, DateTime.Now, false);
+                    OrderManage.CreateBalanceLog(App.admin, result.orderid.Int2Guid(), OnlineOperates.Recharge, CategoryType.Online,
+                        OrderType.RaceBalanceRecharge, PayID.Cash, result.amount, 0, 0, 0, DateTime.Now, false);
 
                     MessageBox.Show("支付成功！");
                     DialogResult = true;
@@ -142,8 +142,8 @@ namespace SoltaTix.Dialog
                     // Same steps as the cash path, but the charge goes through with the value read
                     // by WeixinDialog and the order code.
                     AlipayResult data = App.admin.PayOrder_Tenpay(result.ordercode, dialog.Value, result.amount);
-                    OrderManage.CreateBalanceLog(App.admin, result.orderid.Int2Guid(), OnlineOperates.HANDLE, CategoryType.INCOME,
-                        OrderType.RECHARGE, PayID.TENPAY, result.amount, 0, 0, 0, DateTime.Now, false);
+                    OrderManage.CreateBalanceLog(App.admin, result.orderid.Int2Guid(), OnlineOperates.Recharge, CategoryType.Online,
+                        OrderType.RaceBalanceRecharge, PayID.Tenpay, result.amount, 0, 0, 0, DateTime.Now, false);
 
                     MessageBox.Show("支付成功！");
                     DialogResult = true;
@@ -169,8 +169,8 @@ namespace SoltaTix.Dialog
                 try
                 {
                     AlipayResult data = App.admin.PayOrder_Alipay(result.ordercode, dialog.Value, result.amount);
-                    OrderManage.CreateBalanceLog(App.admin, result.orderid.Int2Guid(), OnlineOperates.HANDLE, CategoryType.INCOME,
-                        OrderType.RECHARGE, PayID.ALIPAY, result.amount, 0, 0, 0, DateTime.Now, false);
+                    OrderManage.CreateBalanceLog(App.admin, result.orderid.Int2Guid(), OnlineOperates.Recharge, CategoryType.Online,
+                        OrderType.RaceBalanceRecharge, PayID.Alipay, result.amount, 0, 0, 0, DateTime.Now, false);
 
                     MessageBox.Show("支付成功！");
                     DialogResult = true;

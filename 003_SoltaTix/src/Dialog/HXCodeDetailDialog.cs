@@ -80,7 +80,7 @@ namespace SoltaTix.Dialog
 
         private void print()
         {
-            PrintHelper.Print(data.code, data.projectTitle, data.decimalPrice, tbPayId.Text, data.id, CategoryType.Verification);
+            PrintHelper.Print(data.code, data.projectTitle, data.decimalPrice, tbPayId.Text, data.id, CategoryType.DZDP);
         }
 
         private ThirdPlantformReceipts data;

@@ -41,19 +41,19 @@ namespace SoltaTix.Dialog
             // idx is captured by the lambdas and bumped once per group, so only the first group
             // gets index 1; it is reset before each list.
             int idx = 0;
-            icProjects.ItemsSource = orderDetail.projects.Where(p => p.type == ProjectTypes.普通项目)
+            icProjects.ItemsSource = orderDetail.projects.Where(p => p.type == ProjectTypes.AppointmentProject)
                 .GroupBy(p => p.projectId)
                 .Select(p => new { index = idx++ == 0 ? 1 : 0, value = p.FirstOrDefault().name + (p.Count() == 0 ? "" : "x" + p.Count()) })
                 .ToArray();
 
             idx = 0;
-            icCoaches.ItemsSource = orderDetail.projects.Where(p => p.type == ProjectTypes.教练)
+            icCoaches.ItemsSource = orderDetail.projects.Where(p => p.type == ProjectTypes.Coach)
                 .GroupBy(p => p.projectId)
                 .Select(p => new { index = idx++ == 0 ? 1 : 0, value = p.FirstOrDefault().name + (p.Count() == 0 ? "" : "x" + p.Count()) })
                 .ToArray();
 
             idx = 0;
-            icHorses.ItemsSource = orderDetail.projects.Where(p => p.type == ProjectTypes.试骑)
+            icHorses.ItemsSource = orderDetail.projects.Where(p => p.type == ProjectTypes.Horse)
                 .GroupBy(p => p.projectId)
                 .Select(p => new { index = idx++ == 0 ? 1 : 0, value = p.FirstOrDefault().name + (p.Count() == 0 ? "" : "x" + p.Count()) })
                 .ToArray();
@@ -65,10 +65,10 @@ namespace SoltaTix.Dialog
 
             // SingleOrDefault throws if the order has two payments that are not member top-up;
             // with neither kind present orderPay stays null and the next line throws.
-            OrderPay orderPay = orderDetail.payments.SingleOrDefault(p => p.payId != PayID.会员充值);
+            OrderPay orderPay = orderDetail.payments.SingleOrDefault(p => p.payId != PayID.RaceMember);
             if (orderPay == null)
             {
-                orderPay = orderDetail.payments.SingleOrDefault(p => p.payId == PayID.会员充值);
+                orderPay = orderDetail.payments.SingleOrDefault(p => p.payId == PayID.RaceMember);
             }
 
             tbPay.Text = orderPay.payId.GetDescription();
@@ -76,9 +76,9 @@ namespace SoltaTix.Dialog
             // ￥70.00元.
             tbPayment.Text = string.Format("￥{0:N2}元", orderPay.payment - orderPay.refundAmount);
 
-            OrderPay memberPay = orderDetail.payments.SingleOrDefault(p => p.payId == PayID.会员充值);
+            OrderPay memberPay = orderDetail.payments.SingleOrDefault(p => p.payId == PayID.RaceMember);
             // Held orders never show the member line, even when a member payment exists.
-            if (orderDetail.orderStatus == OrderStatus.挂单 || memberPay == null)
+            if (orderDetail.orderStatus == OrderStatus.PartPay || memberPay == null)
             {
                 tbMember.Visibility = Visibility.Collapsed;
                 tbMemberPay.Visibility = Visibility.Collapsed;
@@ -91,9 +91,9 @@ namespace SoltaTix.Dialog
 
             // Refund is offered only when balanceId is null and the order is paid or printed;
             // Refund_Click repeats the same check.
-            btnRefund.Visibility = orderDetail.balanceId == null && (orderDetail.orderStatus == OrderStatus.已付款 || orderDetail.orderStatus == OrderStatus.已打印) ? Visibility.Visible : Visibility.Collapsed;
-            btnContinue.Visibility = orderDetail.orderStatus == OrderStatus.挂单 ? Visibility.Visible : Visibility.Collapsed;
-            btnPrint.Visibility = orderDetail.orderStatus == OrderStatus.已付款 ? Visibility.Visible : Visibility.Collapsed;
+            btnRefund.Visibility = orderDetail.balanceId == null && (orderDetail.orderStatus == OrderStatus.Pay || orderDetail.orderStatus == OrderStatus.已打印) ? Visibility.Visible : Visibility.Collapsed;
+            btnContinue.Visibility = orderDetail.orderStatus == OrderStatus.PartPay ? Visibility.Visible : Visibility.Collapsed;
+            btnPrint.Visibility = orderDetail.orderStatus == OrderStatus.Pay ? Visibility.Visible : Visibility.Collapsed;
 
             if (orderDetail.refundOn != null && !string.IsNullOrEmpty(orderDetail.refundBy))
             {
@@ -141,7 +141,7 @@ namespace SoltaTix.Dialog
         {
             // Repeats the visibility rule so a refund cannot start on an order that does not allow
             // it.
-            if (orderDetail.balanceId != null || !(orderDetail.orderStatus == OrderStatus.已付款 || orderDetail.orderStatus == OrderStatus.已打印))
+            if (orderDetail.balanceId != null || !(orderDetail.orderStatus == OrderStatus.Pay || orderDetail.orderStatus == OrderStatus.已打印))
                 return;
 
             if (MessageBox.Show("确认退款" + orderDetail.realAmount.ToString("N2") + "元吗？", "退款", MessageBoxButton.OKCancel, MessageBoxImage.Question) == MessageBoxResult.OK)
@@ -153,10 +153,10 @@ namespace SoltaTix.Dialog
                     // Keyed by pay method, so two paid payments with the same method throw on Add
                     // and land in the catch below.
                     var exceptionPays = new System.Collections.Generic.Dictionary<PayID, bool>();
-                    System.Collections.Generic.IEnumerable<OrderPay> payments = orderDetail.payments.Where(p => p.payStatus == PayStatus.已付款);
+                    System.Collections.Generic.IEnumerable<OrderPay> payments = orderDetail.payments.Where(p => p.payStatus == PayStatus.Pay);
                     foreach (var pay in payments)
                     {
-                        if (pay.payId == PayID.现金)
+                        if (pay.payId == PayID.Cash)
                         {
                             isCash = true;
                             continue;
@@ -187,7 +187,7 @@ namespace SoltaTix.Dialog
                     if (exceptionPays.Values.Count(p => p) == exceptionPays.Keys.Count && isCash == true)
                     {
                         PrintHelper.OpenCash();
-                        OrderManage.Refund(orderDetail.orderId, PayID.现金, App.admin);
+                        OrderManage.Refund(orderDetail.orderId, PayID.Cash, App.admin);
                         ++count;
                     }
                     this.Close();

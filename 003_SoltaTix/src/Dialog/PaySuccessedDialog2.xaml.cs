@@ -59,17 +59,17 @@ namespace SoltaTix.Dialog
         {
             // The dialog stays open when the callback returns false, so the cashier can try
             // another method.
-            if (this.callback(this, DAL.Model.PayID.现金支付)) this.DialogResult = true;
+            if (this.callback(this, DAL.Model.PayID.Cash)) this.DialogResult = true;
         }
 
         private void btnWechat_Click(object sender, RoutedEventArgs e)
         {
-            if (this.callback(this, DAL.Model.PayID.微信支付)) this.DialogResult = true;
+            if (this.callback(this, DAL.Model.PayID.Tenpay)) this.DialogResult = true;
         }
 
         private void btnAlipay_Click(object sender, RoutedEventArgs e)
         {
-            if (this.callback(this, DAL.Model.PayID.支付宝支付)) this.DialogResult = true;
+            if (this.callback(this, DAL.Model.PayID.Alipay)) this.DialogResult = true;
         }
         private async void btnRecharge_Click(object sender, RoutedEventArgs e)
         {

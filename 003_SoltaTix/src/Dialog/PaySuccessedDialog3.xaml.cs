@@ -62,7 +62,7 @@ namespace SoltaTix.Dialog
             {
                 // Cash records the tendered income and the change given. No trade number is
                 // stored.
-                DAL.OrderManage.PayComplete(App.admin, orderDetail.orderId, remainPay, PayID.现金,
+                DAL.OrderManage.PayComplete(App.admin, orderDetail.orderId, remainPay, PayID.Cash,
                      DateTime.Now, dlg.income, dlg.change, 0, "", null);
                 DialogResult = true;
             }
@@ -84,7 +84,7 @@ namespace SoltaTix.Dialog
                     // The WeChat payment time is parsed from the fixed yyyyMMddHHmmss format. If
                     // the value doesn't match, the exception falls to the generic handler even
                     // though the charge already succeeded.
-                    DAL.OrderManage.PayComplete(App.admin, orderDetail.orderId, remainPay, PayID.微信,
+                    DAL.OrderManage.PayComplete(App.admin, orderDetail.orderId, remainPay, PayID.Tenpay,
                         DateTime.ParseExact(result.gmtPayment, "yyyyMMddHHmmss", System.Globalization.CultureInfo.CurrentCulture),
                         0, 0, 0, "", result.trade_no);
                     DialogResult = true;
@@ -123,7 +123,7 @@ namespace SoltaTix.Dialog
                     // used for WeChat.
                     var result = await App.admin.AlipayAsync(orderDetail.orderNO, dlg.Value, remainPay, DAL.OrderManage.GetGoodsDetail(orderDetail.orderId));
                     App.mainWindow.LoadingHide();
-                    DAL.OrderManage.PayComplete(App.admin, orderDetail.orderId, remainPay, PayID.支付宝, DateTime.Parse(result.gmtPayment),
+                    DAL.OrderManage.PayComplete(App.admin, orderDetail.orderId, remainPay, PayID.Alipay, DateTime.Parse(result.gmtPayment),
                         0, 0, 0, "", result.trade_no);
                     DialogResult = true;
                 }

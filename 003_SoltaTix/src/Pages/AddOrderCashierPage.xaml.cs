@@ -593,7 +593,7 @@ namespace SoltaTix.Pages
         {
             // Only online lesson or internship items reserve a time slot. Each such item must have
             // date and timeId set.
-            var lessonItems = orderInfo.projects.Where(p => (p.type == ProjectTypes.INTERSTSHIP || p.type == ProjectTypes.LESSON_ITEM) && p.online).ToArray();
+            var lessonItems = orderInfo.projects.Where(p => (p.type == ProjectTypes.Horse || p.type == ProjectTypes.Coach) && p.online).ToArray();
 
             if (lessonItems.Length == 0)
                 return true;
@@ -642,7 +642,7 @@ namespace SoltaTix.Pages
                 var orderInfo = shoppingCart.CreateOrder(App.admin);
                 if (await checkHorseCoach(orderInfo))
                 {
-                    OrderManage.PayComplete(App.admin, orderInfo.orderId, orderInfo.payAmount, PayID.CASH, DateTime.Now, cashPayDialog.income, cashPayDialog.change, 0, "", null);
+                    OrderManage.PayComplete(App.admin, orderInfo.orderId, orderInfo.payAmount, PayID.Cash, DateTime.Now, cashPayDialog.income, cashPayDialog.change, 0, "", null);
                     finish(shoppingCart, orderInfo.orderId);
                 }
             }
@@ -683,7 +683,7 @@ namespace SoltaTix.Pages
 
                         // Records only the card portion. The remainder is recorded separately by
                         // whichever channel pays it.
-                        OrderManage.PayComplete(App.admin, orderInfo.orderId, shoppingCart.totalMemberIncome, PayID.CARD, DateTime.Parse(r.gmtPayment), 0, 0, 0, "", r.trade_no);//付款记录
+                        OrderManage.PayComplete(App.admin, orderInfo.orderId, shoppingCart.totalMemberIncome, PayID.RaceMember, DateTime.Parse(r.gmtPayment), 0, 0, 0, "", r.trade_no);//付款记录
 
                     }
                     catch (System.Net.WebException)
@@ -736,7 +736,7 @@ namespace SoltaTix.Pages
                         {
                             switch (payId)
                             {
-                                case PayID.CASH:
+                                case PayID.Cash:
                                     {
                                         self.Opacity = 0;
 
@@ -746,13 +746,13 @@ namespace SoltaTix.Pages
                                         self.Opacity = 1;
                                         if (cashResult == true)
                                         {
-                                            OrderManage.PayComplete(App.admin, orderInfo.orderId, remainPay, PayID.CASH, DateTime.Now, dialog2.income, dialog2.change, 0, "", null);//付款记录
+                                            OrderManage.PayComplete(App.admin, orderInfo.orderId, remainPay, PayID.Cash, DateTime.Now, dialog2.income, dialog2.change, 0, "", null);//付款记录
                                             return true;
                                         }
                                         break;
                                     }
 
-                                case PayID.ALIPAY:
+                                case PayID.Alipay:
                                     {
                                         self.Opacity = 0;
 
@@ -766,7 +766,7 @@ namespace SoltaTix.Pages
                                                 // Blocks on Result inside the callback, so failures
                                                 // arrive wrapped in AggregateException.
                                                 var payResult = App.admin.AlipayAsync(orderInfo.orderNO, aliPayDialog.Value, remainPay, OrderManage.GetGoodsDetail(orderInfo.orderId)).Result;
-                                                OrderManage.PayComplete(App.admin, orderInfo.orderId, remainPay, PayID.ALIPAY, DateTime.Parse(payResult.gmtPayment), 0, 0, 0, "", payResult.trade_no);//付款记录
+                                                OrderManage.PayComplete(App.admin, orderInfo.orderId, remainPay, PayID.Alipay, DateTime.Parse(payResult.gmtPayment), 0, 0, 0, "", payResult.trade_no);//付款记录
                                                 return true;
                                             }
                                             catch (AggregateException aggregateException)
@@ -778,7 +778,7 @@ namespace SoltaTix.Pages
                                         break;
                                     }
 
-                                case PayID.WEIXIN:
+                                case PayID.Tenpay:
                                     {
                                         self.Opacity = 0;
 
@@ -792,7 +792,7 @@ namespace SoltaTix.Pages
                                                 var payResult = App.admin.TenpayAsync(orderInfo.orderNO, weixinDialog.Value, remainPay).Result;
                                                 // The WeChat timestamp comes as yyyyMMddHHmmss,
                                                 // unlike Alipay's freely parsed value.
-                                                OrderManage.PayComplete(App.admin, orderInfo.orderId, remainPay, PayID.WEIXIN, DateTime.ParseExact(payResult.gmtPayment, "yyyyMMddHHmmss", System.Globalization.CultureInfo.CurrentCulture), 0, 0, 0, "", payResult.trade_no);//付款记录
+                                                OrderManage.PayComplete(App.admin, orderInfo.orderId, remainPay, PayID.Tenpay, DateTime.ParseExact(payResult.gmtPayment, "yyyyMMddHHmmss", System.Globalization.CultureInfo.CurrentCulture), 0, 0, 0, "", payResult.trade_no);//付款记录
                                                 return true;
                                             }
                                             catch (AggregateException aggregateException)
@@ -821,7 +821,7 @@ namespace SoltaTix.Pages
                                 if (isOk)
                                 {
                                     OrderManage.TimesUsed_Unlock(App.admin, orderInfo);
-                                    OrderManage.Refund(orderInfo.orderId, PayID.CARD, App.admin);
+                                    OrderManage.Refund(orderInfo.orderId, PayID.RaceMember, App.admin);
                                 }
                             }
                             catch
@@ -864,7 +864,7 @@ namespace SoltaTix.Pages
                         if (string.IsNullOrEmpty(r.gmtPayment) || !DateTime.TryParse(r.gmtPayment, out gmtPayment))
                             gmtPayment = DateTime.Now;
 
-                        OrderManage.PayComplete(App.admin, orderInfo.orderId, orderInfo.payAmount, PayID.ALIPAY, gmtPayment, 0, 0, 0, "", r.trade_no);
+                        OrderManage.PayComplete(App.admin, orderInfo.orderId, orderInfo.payAmount, PayID.Alipay, gmtPayment, 0, 0, 0, "", r.trade_no);
 
                         finish(shoppingCart, orderInfo.orderId);//清空购物车
 
@@ -913,7 +913,7 @@ namespace SoltaTix.Pages
 
                         App.mainWindow.LoadingHide();
 
-                        OrderManage.PayComplete(App.admin, orderInfo.orderId, orderInfo.payAmount, PayID.WEIXIN, DateTime.ParseExact(r.gmtPayment, "yyyyMMddHHmmss", System.Globalization.CultureInfo.CurrentCulture), 0, 0, 0, "", r.trade_no);//付款记录
+                        OrderManage.PayComplete(App.admin, orderInfo.orderId, orderInfo.payAmount, PayID.Tenpay, DateTime.ParseExact(r.gmtPayment, "yyyyMMddHHmmss", System.Globalization.CultureInfo.CurrentCulture), 0, 0, 0, "", r.trade_no);//付款记录
 
                         finish(shoppingCart, orderInfo.orderId);//清空购物车
 
@@ -954,7 +954,7 @@ namespace SoltaTix.Pages
                 var orderInfo = shoppingCart.CreateOrder(App.admin);
                 if (await checkHorseCoach(orderInfo))
                 {
-                    OrderManage.PayComplete(App.admin, orderInfo.orderId, orderInfo.payAmount, PayID.OTHERS, DateTime.Now, 0, 0, checkOtherChannelDialog.Value.id, checkOtherChannelDialog.Value.name, null);//付款记录
+                    OrderManage.PayComplete(App.admin, orderInfo.orderId, orderInfo.payAmount, PayID.Other, DateTime.Now, 0, 0, checkOtherChannelDialog.Value.id, checkOtherChannelDialog.Value.name, null);//付款记录
 
                     finish(shoppingCart, orderInfo.orderId);//清空购物车
                 }

@@ -205,7 +205,7 @@ namespace SoltaTix.Pages {
         /// <param name="project"></param>
         private async void Buy(Project project) {
             // Only recreation projects are added directly. Other types are ignored here.
-            if (project.type == ProjectTypes.Recreation) {
+            if (project.type == ProjectTypes.AppointmentProject) {
                 // The cart label becomes "parent-name" when there is a parent name, otherwise just
                 // the name.
                 App.shoppingCarts[tabControl.SelectedIndex].AddItem(project, string.IsNullOrEmpty(project.parentName) ? project.name : project.parentName + "-" + project.name);

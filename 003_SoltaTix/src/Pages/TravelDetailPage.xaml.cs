@@ -310,10 +310,10 @@ namespace SoltaTix.Pages
                     OrderManage.CreateBalanceLog(App.admin,
                         data.order.id.Int2Guid(),
                         OnlineOperates.Refund,
-                        CategoryType.Entertainment,
+                        CategoryType.Online,
                         (OrderType)data.order.typeid,
                         (PayID)res1.payment_id,
-                        0, balance, pending, res1.refund_fee, DateTime.Now);
+                        0, balance, pending, res1.refund_fee, DateTime.Now, true);
                     MessageDialog.Show("退款", "退款成功！");
                     // The refund receipt prints twice and is marked refunded, using the order data
                     // loaded before the refund.
@@ -353,9 +353,9 @@ namespace SoltaTix.Pages
                             // One redeem entry is written per payment. Only what was not already
                             // refunded is booked, e.g. a payment of 100 with 30 refunded records
                             // 70.
-                            OrderManage.CreateBalanceLog(App.admin, data.order.id.Int2Guid(), OnlineOperates.Redeem,
-                                CategoryType.Entertainment, (OrderType)data.order.typeid, (PayID)item.payid,
-                                item.value - item.refundedAmount, 0, 0, 0, DateTime.Now);
+                            OrderManage.CreateBalanceLog(App.admin, data.order.id.Int2Guid(), OnlineOperates.Complete,
+                                CategoryType.Online, (OrderType)data.order.typeid, (PayID)item.payid,
+                                item.value - item.refundedAmount, 0, 0, 0, DateTime.Now, true);
                         }
 
                         MessageDialog.Show("确认行程", "行程确认成功！");

@@ -254,7 +254,7 @@ namespace SoltaTix.Pages
 						decimal num1 = (orderRefundResult2.completed ? 0m : orderRefundResult2.refund_amount + orderRefundResult2.refund_fee);
 						// The balance entry is written only after OrderRefundAsync returns; if
 						// that call throws, the catch blocks below run and no entry is written.
-						OrderManage.CreateBalanceLog(App.admin, this.data.order.id.Int2Guid(), OnlineOperates.Refund, CategoryType.Order, (OrderType)this.data.order.typeid, (PayID)orderRefundResult2.payment_id, 0m, num, num1, orderRefundResult2.refund_fee, DateTime.Now, true);
+						OrderManage.CreateBalanceLog(App.admin, this.data.order.id.Int2Guid(), OnlineOperates.Refund, CategoryType.Online, (OrderType)this.data.order.typeid, (PayID)orderRefundResult2.payment_id, 0m, num, num1, orderRefundResult2.refund_fee, DateTime.Now, true);
 						MessageDialog.Show("退款", "退款成功！");
 						// The receipt is printed from this.data as it was before the reload on the
 						// next line, so it shows the order as loaded before the refund.
@@ -310,7 +310,7 @@ namespace SoltaTix.Pages
 								// One balance entry is written per payment line, for the amount
 								// still held on it (value minus refundedAmount). For example, a
 								// payment of 300 with 50 already refunded logs 250.
-								OrderManage.CreateBalanceLog(App.admin, this.data.order.id.Int2Guid(), OnlineOperates.Complete, CategoryType.Order, (OrderType)this.data.order.typeid, (PayID)orderPaymentResult.payid, orderPaymentResult.value - orderPaymentResult.refundedAmount, 0m, 0m, 0m, DateTime.Now, true);
+								OrderManage.CreateBalanceLog(App.admin, this.data.order.id.Int2Guid(), OnlineOperates.Complete, CategoryType.Online, (OrderType)this.data.order.typeid, (PayID)orderPaymentResult.payid, orderPaymentResult.value - orderPaymentResult.refundedAmount, 0m, 0m, 0m, DateTime.Now, true);
 								orderPaymentResult = null;
 							}
 							data = null;
