@@ -33,7 +33,8 @@ namespace DAL.Model
         Refunded = 4,
 
         /// <summary>
-        /// A paid order whose ticket was printed; the order dialog treats it like Pay for refunds.
+        /// A paid order whose ticket was printed. OrderInfoDialog allows a refund for it as for Pay;
+        /// nothing sets this status yet.
         /// </summary>
         [Description("已打印")]
         已打印 = 5
