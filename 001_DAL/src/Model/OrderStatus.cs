@@ -30,6 +30,13 @@ namespace DAL.Model
         /// This value is 4, the same number as PayStatus.Refunded.
         /// </summary>
         [Description("已退款")]
-        Refunded = 4
+        Refunded = 4,
+
+        /// <summary>
+        /// A paid order whose ticket was printed. OrderInfoDialog allows a refund for it as for Pay;
+        /// nothing sets this status yet.
+        /// </summary>
+        [Description("已打印")]
+        已打印 = 5
     }
 }
