@@ -133,6 +133,18 @@ namespace SoltaTix.Pages
         #endregion
 
         /// <summary>
+        /// 已日结统计：所选日期范围（含结束日）
+        /// </summary>
+        private void dpDate_SelectedDateChanged(object sender, SelectionChangedEventArgs e)
+        {
+            if (dpStartDate.SelectedDate == null || dpEndDate.SelectedDate == null) return;
+            var page = (AlreadySettlementPage)navigateList["营收统计"]["已日结统计"];
+            page.startDate = dpStartDate.SelectedDate.Value;
+            page.endDate = dpEndDate.SelectedDate.Value.AddDays(1);
+            page.loadData();
+        }
+
+        /// <summary>
         /// TabControl选中变化事件
         /// </summary>
         /// <param name="sender"></param>
