@@ -1,0 +1,188 @@
+// Stand-in for the club backend that the cashier program calls at its `host` setting:
+// {host}CashAPI/{method}, {host}CashRaceAPI/{method}, {host}OrderInfo/{method} (POST forms answered with JSON)
+// and the image files under {host}imagePath/ and {host}thumbnails/.
+// Written from this repository's callers only (001_DAL, 003_SoltaTix). Every answer is computed from the request
+// and an in-memory store seeded from KnightData.json beside this program; writes show in later reads.
+// Request signatures are not checked. The machine binding (BindMachine) is always refused: it is a licence check.
+using System;
+using System.Collections.Generic;
+using System.Collections.Specialized;
+using System.Globalization;
+using System.IO;
+using System.Net;
+using System.Text;
+using System.Threading;
+using System.Web;
+using Newtonsoft.Json;
+
+namespace KnightServer
+{
+    public class Server : IDisposable
+    {
+        static void Main(string[] args)
+        {
+            var server = new Server(args.Length > 0 ? args[0] : "http://127.0.0.1:8086/");
+            server.Start();
+            Console.WriteLine("KnightServer listening on " + server.prefix);
+            Thread.Sleep(Timeout.Infinite);
+        }
+
+        readonly HttpListener listener = new HttpListener();
+        readonly string prefix;
+        readonly string dataFile;
+        readonly Dictionary<string, Dictionary<string, Func<Req, object>>> areas;
+
+        public Store Store { get; private set; }
+
+        public Server(string prefix, string dataFile = null)
+        {
+            this.prefix = prefix;
+            this.dataFile = dataFile ?? Path.Combine(Path.GetDirectoryName(typeof(Server).Assembly.Location), "KnightData.json");
+            Reset();
+            var race = new RaceApi(this);
+            areas = new Dictionary<string, Dictionary<string, Func<Req, object>>>(StringComparer.OrdinalIgnoreCase)
+            {
+                { "CashAPI", new CashApi(this).Handlers },
+                { "CashRaceAPI", race.Handlers },
+                { "OrderInfo", new OrderInfoApi(this).Handlers },
+            };
+            listener.Prefixes.Add(prefix);
+        }
+
+        /// <summary>Reloads the store from the data file (sessions and writes are dropped).</summary>
+        public void Reset()
+        {
+            Store = JsonConvert.DeserializeObject<Store>(File.ReadAllText(dataFile));
+        }
+
+        public void Start()
+        {
+            listener.Start();
+            new Thread(() =>
+            {
+                while (listener.IsListening)
+                {
+                    HttpListenerContext ctx;
+                    try { ctx = listener.GetContext(); } catch { return; }
+                    ThreadPool.QueueUserWorkItem(_ => Handle(ctx));
+                }
+            }) { IsBackground = true }.Start();
+        }
+
+        public void Dispose()
+        {
+            listener.Close();
+        }
+
+        void Handle(HttpListenerContext ctx)
+        {
+            try
+            {
+                var parts = ctx.Request.Url.AbsolutePath.Trim('/').Split(new[] { '/' }, 2);
+                object result;
+                lock (this)
+                    result = Dispatch(parts[0], parts.Length > 1 ? parts[1] : "", ctx.Request);
+                if (result == null)
+                {
+                    ctx.Response.StatusCode = 404;
+                }
+                else
+                {
+                    var bytes = result as byte[] ?? Encoding.UTF8.GetBytes(JsonConvert.SerializeObject(result));
+                    ctx.Response.ContentType = result is byte[] ? "application/octet-stream" : "application/json; charset=utf-8";
+                    ctx.Response.OutputStream.Write(bytes, 0, bytes.Length);
+                }
+            }
+            catch (Exception e)
+            {
+                var bytes = Encoding.UTF8.GetBytes(JsonConvert.SerializeObject(new { status = -1, message = e.Message }));
+                try { ctx.Response.OutputStream.Write(bytes, 0, bytes.Length); } catch { }
+            }
+            finally
+            {
+                try { ctx.Response.Close(); } catch { }
+            }
+        }
+
+        object Dispatch(string area, string method, HttpListenerRequest request)
+        {
+            if (area == "imagePath" || area == "thumbnails")
+            {
+                string file;
+                return Store.files.TryGetValue(Uri.UnescapeDataString(method), out file) ? Convert.FromBase64String(file) : null;
+            }
+            Dictionary<string, Func<Req, object>> handlers;
+            Func<Req, object> handler;
+            if (!areas.TryGetValue(area, out handlers) || !handlers.TryGetValue(method, out handler)) return null;
+
+            var req = new Req(request);
+            if (!area.Equals("CashAPI", StringComparison.OrdinalIgnoreCase) && method != "Login" && method != "LoginByToken")
+            {
+                req.Staff = Store.SessionOf(req);
+                if (req.Staff == null) return Fail(-201, "用户掉线，请重新登录！");
+            }
+            return handler(req);
+        }
+
+        public static object Fail(int status, string message)
+        {
+            return new { status, message };
+        }
+
+        /// <summary>Pages a list by a 1-based page number.</summary>
+        public static T[] Page<T>(IEnumerable<T> items, int page, int pageSize)
+        {
+            var list = new List<T>(items);
+            if (pageSize <= 0) return list.ToArray();
+            var skip = (Math.Max(page, 1) - 1) * pageSize;
+            return list.GetRange(Math.Min(skip, list.Count), Math.Max(0, Math.Min(pageSize, list.Count - skip))).ToArray();
+        }
+    }
+
+    /// <summary>One call: form fields (then query string), the bearer token, and the staff member logged in.</summary>
+    public class Req
+    {
+        readonly NameValueCollection form;
+        readonly NameValueCollection query;
+        public readonly string Token;
+        public readonly bool HasAuthorization;
+        public readonly byte[] Body;
+        public readonly string ContentType;
+        public Staff Staff;
+
+        public Req(HttpListenerRequest request)
+        {
+            using (var ms = new MemoryStream())
+            {
+                request.InputStream.CopyTo(ms);
+                Body = ms.ToArray();
+            }
+            ContentType = request.ContentType ?? "";
+            form = ContentType.StartsWith("multipart/") ? new NameValueCollection() : HttpUtility.ParseQueryString(Encoding.UTF8.GetString(Body), Encoding.UTF8);
+            query = request.QueryString;
+            var auth = request.Headers["Authorization"];
+            HasAuthorization = auth != null;
+            Token = auth != null && auth.StartsWith("Bearer ") ? auth.Substring(7).Trim() : null;
+        }
+
+        public string this[string key] { get { return form[key] ?? query[key]; } }
+
+        public int Int(string key, int otherwise = 0)
+        {
+            int v;
+            return int.TryParse(this[key], out v) ? v : otherwise;
+        }
+
+        public decimal Dec(string key)
+        {
+            decimal v;
+            return decimal.TryParse(this[key], NumberStyles.Number, CultureInfo.CurrentCulture, out v) ? v : 0;
+        }
+
+        public DateTime? Date(string key)
+        {
+            DateTime v;
+            return DateTime.TryParse(this[key], out v) ? v : (DateTime?)null;
+        }
+    }
+}
