@@ -87,9 +87,11 @@ namespace WebRequest {
         StringBuilder sbBody = new StringBuilder();
         foreach (var item in formParam) {
 
+          // WebUtility, not System.Web's HttpUtility: under Mono the latter, given non-ASCII text, swaps in
+          // the web configuration and the program's appSettings (host) read as null from then on.
           // Only the value is URL-encoded. Keys go out as given, so a key holding '&' or '=' would
           // split the pair.
-          sbBody.Append($"{item.key}={System.Web.HttpUtility.UrlEncode(item.value)}");
+          sbBody.Append($"{item.key}={WebUtility.UrlEncode(item.value)}");
           // Every pair gets a trailing '&', so "a=1&b=2&" is sent. The server must tolerate the
           // empty last field.
           sbBody.Append("&");
@@ -293,7 +295,7 @@ namespace WebRequest {
         StringBuilder sbBody = new StringBuilder();
         foreach(var item in formParam) {
 
-          sbBody.Append($"{item.key}={System.Web.HttpUtility.UrlEncode(item.value)}");
+          sbBody.Append($"{item.key}={WebUtility.UrlEncode(item.value)}");
           sbBody.Append("&");
         }
 
