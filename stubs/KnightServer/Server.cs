@@ -12,7 +12,6 @@ using System.IO;
 using System.Net;
 using System.Text;
 using System.Threading;
-using System.Web;
 using Newtonsoft.Json;
 
 namespace KnightServer
@@ -158,11 +157,23 @@ namespace KnightServer
                 Body = ms.ToArray();
             }
             ContentType = request.ContentType ?? "";
-            form = ContentType.StartsWith("multipart/") ? new NameValueCollection() : HttpUtility.ParseQueryString(Encoding.UTF8.GetString(Body), Encoding.UTF8);
+            form = new NameValueCollection();
+            if (!ContentType.StartsWith("multipart/"))
+                foreach (var pair in Encoding.UTF8.GetString(Body).Split(new[] { '&' }, StringSplitOptions.RemoveEmptyEntries))
+                {
+                    var kv = pair.Split(new[] { '=' }, 2);
+                    form[Decode(kv[0])] = kv.Length > 1 ? Decode(kv[1]) : "";
+                }
             query = request.QueryString;
             var auth = request.Headers["Authorization"];
             HasAuthorization = auth != null;
             Token = auth != null && auth.StartsWith("Bearer ") ? auth.Substring(7).Trim() : null;
+        }
+
+        // Not System.Web's HttpUtility: under Mono loading System.Web here drops the test process's appSettings.
+        static string Decode(string s)
+        {
+            return Uri.UnescapeDataString(s.Replace('+', ' '));
         }
 
         public string this[string key] { get { return form[key] ?? query[key]; } }
