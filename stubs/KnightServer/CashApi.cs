@@ -24,6 +24,10 @@ namespace KnightServer
                 { "DownloadProjectDatas2", DownloadProjectDatas2 },
                 { "OrderSynchronous", r => Synchronous(r, store.orders) },
                 { "DailyBalanceSynchronous", r => Synchronous(r, store.balances) },
+                { "GetKnightNotices", r => new { status = 1, datas = store.notices.OrderByDescending(n => (DateTime)n["releaseTime"]) } },
+                { "GetHorsesInfo", r => new { status = 1, datas = store.horses.Where(h => r.Int("status", -1) < 0 || (int)h["ridingStatus"] == r.Int("status")) } },
+                { "DownloadCurrentDateDatas", r => new { status = 1, message = string.Format("今日课程{0}节", store.courseBooks.Count(b => ((DateTime)b["appointmentDate"]).Date == DateTime.Today)) } },
+                { "DownloadHorseDatas", r => new { status = 1, message = string.Format("马匹{0}匹", store.horses.Count) } },
             };
         }
 

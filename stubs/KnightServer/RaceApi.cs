@@ -6,7 +6,7 @@ using Newtonsoft.Json.Linq;
 namespace KnightServer
 {
     /// <summary>{host}CashRaceAPI/{method}: the staff session's calls (KnightRaceRequest, Admin).</summary>
-    public class RaceApi
+    public partial class RaceApi
     {
         readonly Server server;
         Store store { get { return server.Store; } }
@@ -28,6 +28,14 @@ namespace KnightServer
                 { "DiscountQuery", r => { var a = store.audits.FirstOrDefault(p => p.id == r.Int("id")); return a == null ? Server.Fail(-1, "申请不存在") : new { status = 1, data = a.result }; } },
                 { "DialyBalanceMessage", DialyBalanceMessage },
             };
+            AddOnline();
+            AddMembers();
+            AddOffice();
+        }
+
+        void Add(string method, Func<Req, object> handler)
+        {
+            Handlers.Add(method, handler);
         }
 
         object LoginReply(Staff s)

@@ -12,7 +12,9 @@ using System.IO;
 using System.Net;
 using System.Text;
 using System.Threading;
+using System.Linq;
 using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
 
 namespace KnightServer
 {
@@ -51,7 +53,18 @@ namespace KnightServer
         /// <summary>Reloads the store from the data file (sessions and writes are dropped).</summary>
         public void Reset()
         {
-            Store = JsonConvert.DeserializeObject<Store>(File.ReadAllText(dataFile));
+            var data = JToken.Parse(File.ReadAllText(dataFile));
+            foreach (var v in data.SelectTokens("$..*").OfType<JValue>().Where(v => v.Type == JTokenType.String && ((string)v).StartsWith("today")).ToList())
+                v.Value = Today((string)v);
+            Store = data.ToObject<Store>();
+        }
+
+        /// <summary>Dates in the data file may be written relative to the day it is loaded: "today", "today+2 10:30", "today-1".</summary>
+        static DateTime Today(string text)
+        {
+            var parts = text.Substring(5).Split(' ');
+            var day = DateTime.Today.AddDays(parts[0].Length > 0 ? int.Parse(parts[0]) : 0);
+            return parts.Length > 1 ? day.Add(TimeSpan.Parse(parts[1])) : day;
         }
 
         public void Start()

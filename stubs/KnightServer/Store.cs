@@ -17,6 +17,21 @@ namespace KnightServer
         public JArray projects;
         public List<Staff> staff = new List<Staff>();
         public List<Member> members = new List<Member>();
+        public List<JObject> travels = new List<JObject>();
+        /// <summary>Online orders (OrderInfoResult fields, with their appointments and payments).</summary>
+        public List<JObject> onlineOrders = new List<JObject>();
+        public List<JObject> courseBooks = new List<JObject>();
+        public List<JObject> students = new List<JObject>();
+        public List<JObject> userHorses = new List<JObject>();
+        public List<JObject> horses = new List<JObject>();
+        public List<JObject> notices = new List<JObject>();
+        public List<JObject> workPlans = new List<JObject>();
+        public List<JObject> images = new List<JObject>();
+        public List<JObject> receipts = new List<JObject>();
+        public List<JObject> rechargeProjects = new List<JObject>();
+        public List<JObject> withdrawals = new List<JObject>();
+        public List<JObject> coaches = new List<JObject>();
+        public List<JObject> remarks = new List<JObject>();
         /// <summary>Image files served under imagePath/ and thumbnails/ (name → base64).</summary>
         public Dictionary<string, string> files = new Dictionary<string, string>();
 
@@ -46,6 +61,30 @@ namespace KnightServer
         }
     }
 
+    public static class J
+    {
+        /// <summary>True when the date lies in [start, end + 1 day) of the request's startDate/endDate (either may be absent).</summary>
+        public static bool InDates(JToken date, Req r)
+        {
+            if (date == null || date.Type == JTokenType.Null) return false;
+            var d = (DateTime)date;
+            var start = r.Date("startDate");
+            var end = r.Date("endDate");
+            return (start == null || d >= start.Value.Date) && (end == null || d < end.Value.Date.AddDays(1));
+        }
+
+        /// <summary>True when there is no keyword or one of the fields contains it.</summary>
+        public static bool Matches(JObject o, string keywords, params string[] fields)
+        {
+            return string.IsNullOrEmpty(keywords) || fields.Any(f => ((string)o[f] ?? "").Contains(keywords));
+        }
+
+        public static int NextId(IEnumerable<JObject> list)
+        {
+            return list.Select(p => (int)p["id"]).DefaultIfEmpty(0).Max() + 1;
+        }
+    }
+
     public class Race
     {
         public int id;
@@ -55,6 +94,11 @@ namespace KnightServer
         /// <summary>The lowest discount the manager approves on a discount application.</summary>
         public decimal approveDiscount;
         public JArray otherPayTypes;
+        public decimal kpi;
+        /// <summary>The share of a paid online order kept as the fee when it is refunded.</summary>
+        public decimal refundFeeRate;
+        /// <summary>The merchant's payment QR code (GetAuthorCode).</summary>
+        public string authorCode;
     }
 
     public class Staff
@@ -77,6 +121,7 @@ namespace KnightServer
         /// <summary>The member's pay code, entered on stored-value pay.</summary>
         public string code;
         public decimal balance;
+        public JObject UserVip;
     }
 
     /// <summary>A payment taken by the backend (member stored value, Alipay, WeChat, cash).</summary>
