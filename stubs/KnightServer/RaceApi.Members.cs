@@ -14,7 +14,7 @@ namespace KnightServer
 
         object MemberDetail(Member m)
         {
-            return new { m.id, m.mobile, m.linkphone, m.nickname, m.nickname2, m.headurl, m.UserVip, User_VIP = m.UserVip == null ? new JObject[0] : new[] { m.UserVip } };
+            return new { m.id, m.mobile, m.linkphone, m.nickname, m.nickname2, m.headurl, User_VIP = m.UserVip == null ? new JObject[0] : new[] { m.UserVip } };
         }
 
         /// <summary>Alipay/WeChat by the customer's pay code (digits only).</summary>
@@ -64,13 +64,13 @@ namespace KnightServer
             {
                 var v = store.receipts.FirstOrDefault(p => (string)p["code"] == r["code"]);
                 if (v == null) return Server.Fail(-1, "券码不存在");
-                return new { status = v["receipTime"].Type == JTokenType.Null ? 1 : 204, data = v };
+                return new { status = v["receipTime"] == null ? 1 : 204, data = v };
             });
             Add("UnifiedVerifyReceipt_DianPing", r =>
             {
                 var v = store.receipts.FirstOrDefault(p => (string)p["code"] == r["code"]);
                 if (v == null) return Server.Fail(-1, "券码不存在");
-                if (v["receipTime"].Type != JTokenType.Null) return Server.Fail(-1, "该券已核销");
+                if (v["receipTime"] != null) return Server.Fail(-1, "该券已核销");
                 v["receipTime"] = DateTime.Now;
                 v["operatorname"] = r.Staff.realName;
                 return new { status = 1, message = "核销成功", data = v };

@@ -178,7 +178,7 @@ namespace KnightServer
                 };
             });
             Add("TodayCoachSchedule", r => new { status = 1, datas = store.coaches.Select(c => CoachDay(c, DateTime.Today)) });
-            Add("DailyCoachBooks", r => new { status = 1, datas = store.coaches.Select(c => new { accountid = c["accountid"], nickname = c["nickname"], headurl = c["headurl"], times = Books(c, Day(r, "date")) }) });
+            Add("DailyCoachBooks", r => new { status = 1, datas = store.coaches.Select(c => new { accountid = c["accountid"], nickname = c["nickname"], headurl = c["headurl"], times = Books(c, Day(r, "date")).Select(b => new { timeKey = (string)b["timeid"], timeRange = b["timeRange"], timeid = b["timeid"], bookItem = new { id = b["id"], realname = b["realname"], avatar = b["avatar"] } }) }) });
             Add("MonthCourseSchedule", r =>
             {
                 var month = new DateTime(Day(r, "date").Year, Day(r, "date").Month, 1);

@@ -140,7 +140,7 @@ namespace KnightServer
             var books = store.courseBooks.Where(b => codes.Contains((string)b["bookcode"]) && (ordercode == null || (string)b["ordercode"] == ordercode) && (int)b["status"] == 1).ToList();
             if (books.Count == 0) return Server.Fail(-1, "没有可退的课程");
             foreach (var b in books) b["status"] = 3;
-            return new { status = 1, completed = true, refund_amount = books.Sum(b => (decimal)b["vipProjectDisAmount"]), refund_fee = 0m };
+            return new { status = 1, completed = true, refund_amount = books.Sum(b => (decimal)b["dis_amount"]), refund_fee = 0m };
         }
     }
 }
