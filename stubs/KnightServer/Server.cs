@@ -40,11 +40,10 @@ namespace KnightServer
             this.prefix = prefix;
             this.dataFile = dataFile ?? Path.Combine(Path.GetDirectoryName(typeof(Server).Assembly.Location), "KnightData.json");
             Reset();
-            var race = new RaceApi(this);
             areas = new Dictionary<string, Dictionary<string, Func<Req, object>>>(StringComparer.OrdinalIgnoreCase)
             {
                 { "CashAPI", new CashApi(this).Handlers },
-                { "CashRaceAPI", race.Handlers },
+                { "CashRaceAPI", new RaceApi(this).Handlers },
                 { "OrderInfo", new OrderInfoApi(this).Handlers },
             };
             listener.Prefixes.Add(prefix);
