@@ -17,7 +17,11 @@ namespace Enterprise.Tests
         protected Db()
         {
             Environment.CurrentDirectory = Folder;
-            File.Copy(Path.Combine(Folder, "Database", "shipped.db"), Path.Combine(Folder, "Database", "Baselibrary.db"), true);
+            // A new file, not an overwrite: background work the code left running in an earlier test
+            // keeps writing to the old file and cannot reach this one.
+            string db = Path.Combine(Folder, "Database", "Baselibrary.db");
+            File.Delete(db);
+            File.Copy(Path.Combine(Folder, "Database", "shipped.db"), db);
         }
     }
 }
