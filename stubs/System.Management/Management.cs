@@ -7,7 +7,7 @@ using System.IO;
 
 namespace System.Management
 {
-    public class ManagementObjectSearcher : IDisposable
+    public class ManagementObjectSearcher
     {
         private readonly string queryString;
 
@@ -24,13 +24,11 @@ namespace System.Management
             {
                 if (File.Exists(path))
                 {
-                    yield return new ManagementObject(new PropertyData("ProcessorId", File.ReadAllText(path).Trim().ToUpperInvariant()));
+                    yield return new ManagementObject(new PropertyData(File.ReadAllText(path).Trim().ToUpperInvariant()));
                     yield break;
                 }
             }
         }
-
-        public void Dispose() { }
     }
 
     public class ManagementObject
@@ -45,13 +43,10 @@ namespace System.Management
 
     public class PropertyData
     {
-        public PropertyData(string name, object value)
+        public PropertyData(object value)
         {
-            Name = name;
             Value = value;
         }
-
-        public string Name { get; }
 
         public object Value { get; }
     }
