@@ -13,15 +13,19 @@ namespace Enterprise.Tests
     public abstract class Db
     {
         public static readonly string Folder = AppDomain.CurrentDomain.BaseDirectory;
+        static readonly string Runs = Path.Combine(Folder, "runs");
+
+        static Db()
+        {
+            if (Directory.Exists(Runs)) Directory.Delete(Runs, true);
+        }
 
         protected Db()
         {
-            Environment.CurrentDirectory = Folder;
-            // A new file, not an overwrite: background work the code left running in an earlier test
-            // keeps writing to the old file and cannot reach this one.
-            string db = Path.Combine(Folder, "Database", "Baselibrary.db");
-            File.Delete(db);
-            File.Copy(Path.Combine(Folder, "Database", "shipped.db"), db);
+            // Each test runs in a folder of its own: background work the code left running in an earlier
+            // test keeps writing to that test's file and journal, out of this one's reach.
+            Environment.CurrentDirectory = Directory.CreateDirectory(Path.Combine(Runs, Guid.NewGuid().ToString("N"), "Database")).Parent.FullName;
+            File.Copy(Path.Combine(Folder, "Database", "shipped.db"), Path.Combine("Database", "Baselibrary.db"));
         }
     }
 }
