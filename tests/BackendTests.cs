@@ -108,11 +108,13 @@ namespace Enterprise.Tests
         public void Member_pay_takes_the_balance_and_a_shortfall_names_the_member()
         {
             var admin = Login();
-            var pay = admin.MemberpayAsync("SY1", "M101", 100m).Result;
+            var pay = admin.MemberpayAsync("SY1", "8000101", 100m).Result;
             Assert.NotEmpty(pay.trade_no);
             Assert.Equal(DateTime.Today, DateTime.Parse(pay.gmtPayment).Date);
+            Assert.Equal(101, pay.raceMember.userid);
+            Assert.Equal(400m, pay.raceMember.memberBalance);
 
-            var shortfall = Fails<KnightUserBalanceNotEnoughException>(admin.MemberpayAsync("SY2", "M101", 450m));
+            var shortfall = Fails<KnightUserBalanceNotEnoughException>(admin.MemberpayAsync("SY2", "8000101", 450m));
             Assert.Equal(101, shortfall.raceMember.userid);
             Assert.Equal(400m, shortfall.raceMember.memberBalance);
         }
@@ -121,14 +123,14 @@ namespace Enterprise.Tests
         public void A_refund_returns_no_more_than_was_paid_on_the_trade()
         {
             var admin = Login();
-            var pay = admin.MemberpayAsync("SY1", "M101", 100m).Result;
+            var pay = admin.MemberpayAsync("SY1", "8000101", 100m).Result;
             Assert.False(admin.RefundOrder(pay.trade_no, 120m, "").Result);
             Assert.True(admin.RefundOrder(pay.trade_no, 100m, "").Result);
             // Asked again for the whole amount, the -16409 reply shows nothing left: counted as refunded.
             Assert.True(admin.RefundOrder(pay.trade_no, 100m, "").Result);
             Assert.False(admin.RefundOrder(pay.trade_no, 50m, "").Result);
             Assert.False(admin.RefundOrder("NO-SUCH-TRADE", 1m, "").Result);
-            Assert.NotEmpty(admin.MemberpayAsync("SY2", "M101", 500m).Result.trade_no);
+            Assert.NotEmpty(admin.MemberpayAsync("SY2", "8000101", 500m).Result.trade_no);
         }
 
         [Fact]
@@ -136,10 +138,10 @@ namespace Enterprise.Tests
         {
             var admin = Login();
             var old = Cart(Item(200m)).CreateOrder(admin);
-            var oldPay = admin.MemberpayAsync(old.orderNO, "M101", 150m).Result;
+            var oldPay = admin.MemberpayAsync(old.orderNO, "8000101", 150m).Result;
             OrderManage.PayComplete(admin, old.orderId, 150m, PayID.RaceMember, DateTime.Now.AddMinutes(-20), tradeNo: oldPay.trade_no);
             var recent = Cart(Item(200m)).CreateOrder(admin);
-            var recentPay = admin.MemberpayAsync(recent.orderNO, "M101", 50m).Result;
+            var recentPay = admin.MemberpayAsync(recent.orderNO, "8000101", 50m).Result;
             OrderManage.PayComplete(admin, recent.orderId, 50m, PayID.RaceMember, DateTime.Now, tradeNo: recentPay.trade_no);
 
             OrderManage.RefundMemberPayOrder(admin);
@@ -148,7 +150,7 @@ namespace Enterprise.Tests
             Assert.Equal(OrderStatus.UnPay, detail.orderStatus);
             Assert.Equal(PayStatus.Refunded, detail.payments.Single().payStatus);
             Assert.Equal(OrderStatus.PartPay, OrderManage.GetOrderDetail(recent.orderId).orderStatus);
-            Assert.Equal(450m, Fails<KnightUserBalanceNotEnoughException>(admin.MemberpayAsync("SY3", "M101", 451m)).raceMember.memberBalance);
+            Assert.Equal(450m, Fails<KnightUserBalanceNotEnoughException>(admin.MemberpayAsync("SY3", "8000101", 451m)).raceMember.memberBalance);
         }
 
         [Fact]

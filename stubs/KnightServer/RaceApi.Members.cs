@@ -41,7 +41,7 @@ namespace KnightServer
                 if (mobile.Length != 11 || !mobile.All(char.IsDigit)) return Server.Fail(-1, "手机号格式错误");
                 if (store.members.Any(m => m.mobile == mobile)) return Server.Fail(-1, "该手机号已是会员");
                 var id = store.members.Max(m => m.id) + 1;
-                store.members.Add(new Member { id = id, mobile = mobile, linkphone = mobile, nickname = mobile, nickname2 = "", headurl = "", code = "M" + id });
+                store.members.Add(new Member { id = id, mobile = mobile, linkphone = mobile, nickname = mobile, nickname2 = "", headurl = "", code = "8000" + id });
                 return new { status = 1, message = "注册成功" };
             });
             Add("GetUserInfo2", r =>

@@ -111,7 +111,8 @@ namespace KnightServer
                         && (r.Int("status") == 0 || (int)b["status"] == r.Int("status")) && J.Matches(b, r["keywords"], "bookcode", "ordercode", "mobile", "realname")))
                     .OrderBy(b => (DateTime)b["appointmentDate"]).ToList();
                 foreach (var b in list) b["statusMsg"] = courseStatusMsg[(int)b["status"]];
-                return new { status = 1, totalCount = list.Count, datas = r["ordercode"] != null ? list.ToArray() : Server.Page(list, r.Int("pageIndex", 1), 10) };
+                // Nine a page, as CourseBookSearchPage's pager counts: the call sends no page size.
+                return new { status = 1, totalCount = list.Count, datas = r["ordercode"] != null ? list.ToArray() : Server.Page(list, r.Int("pageIndex", 1), 9) };
             });
             Add("CourseComplate", r => CourseTo(r["bookcode"], 2));
             Add("CourseNullify", r => CourseTo(r["bookcode"], 4));

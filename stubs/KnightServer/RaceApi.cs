@@ -59,18 +59,19 @@ namespace KnightServer
             return LoginReply(s);
         }
 
-        /// <summary>Stored-value pay: auth_code is the member's pay code; a short balance gets -69634 with the member.</summary>
+        /// <summary>Stored-value pay: auth_code is the member's pay code; a short balance gets -69634 with the member, a payment the member with the balance left.</summary>
         object PayOrder_RaceMember(Req r)
         {
             var m = store.members.FirstOrDefault(p => p.code == r["auth_code"]);
             if (m == null) return Server.Fail(-1, "会员码无效");
             var amount = r.Dec("total_amount");
             if (amount <= 0) return Server.Fail(-1, "支付金额错误");
+            var raceMember = new { userid = m.id, m.nickname, m.mobile, memberBalance = m.balance < amount ? m.balance : m.balance - amount };
             if (m.balance < amount)
-                return new { status = -69634, message = "用户余额不足!", raceMember = new { userid = m.id, m.nickname, m.mobile, memberBalance = m.balance } };
+                return new { status = -69634, message = "用户余额不足!", raceMember };
             m.balance -= amount;
             var t = store.NewTrade(3, r["out_trade_no"], amount, m.id);
-            return new { status = 1, t.trade_no, gmtPayment = t.time.ToString("yyyy-MM-dd HH:mm:ss") };
+            return new { status = 1, t.trade_no, gmtPayment = t.time.ToString("yyyy-MM-dd HH:mm:ss"), raceMember };
         }
 
         /// <summary>Refunds at most what is left of the payment on that trade; stored value goes back to the member.</summary>
