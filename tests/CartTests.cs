@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using DAL;
 using Xunit;
@@ -17,8 +18,11 @@ namespace Enterprise.Tests
             Assert.Equal(230, cart.totalIncome);
             Assert.Equal(200 * 1 + 30 * 0.5M, cart.totalMemberIncome);
 
+            var changed = new List<string>();
+            cart.PropertyChanged += (s, e) => changed.Add(e.PropertyName);
             cart.Items[0].project.discount = 0.85M;
             Assert.Equal(170, cart.Items[0].income);
+            Assert.Contains("totalMemberIncome", changed);
             Assert.Equal(230, cart.totalPrice);
             Assert.Equal(200, cart.totalIncome);
 

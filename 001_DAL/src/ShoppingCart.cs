@@ -221,6 +221,7 @@ namespace DAL
             onPropertyChanged(new PropertyChangedEventArgs("totalProjectPrice"));
             onPropertyChanged(new PropertyChangedEventArgs("totalProjectIncome"));
             onPropertyChanged(new PropertyChangedEventArgs("totalIncome"));
+            onPropertyChanged(new PropertyChangedEventArgs("totalMemberIncome"));
             // An approved audit covers only the prices it was given. Any later price change drops
             // it back to not submitted, so it has to be approved again.
             if (auditStatus == 1)
