@@ -2,42 +2,46 @@ using System;
 using System.Globalization;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Data;
 
 namespace SoltaTix.Controls
 {
     /// <summary>
-    /// A month picker: the two buttons step one month back or on; Text holds the month as "yyyy年MM月".
+    /// The month form of a DatePicker: the two buttons step SelectedDate one month back or on,
+    /// raising SelectedDateChanged; Text reads and shows the month as "yyyy年MM月".
     /// </summary>
-    public class DatepickCo : UserControl
+    public class DatepickCo : DatePicker
     {
         private const string format = "yyyy年MM月";
-        private readonly TextBlock label = new TextBlock { VerticalAlignment = VerticalAlignment.Center, HorizontalAlignment = HorizontalAlignment.Center };
-        private DateTime month = new DateTime(DateTime.Today.Year, DateTime.Today.Month, 1);
 
         public DatepickCo()
         {
-            var prev = new Button { Content = "<", Width = 24 };
-            var next = new Button { Content = ">", Width = 24 };
-            prev.Click += (s, e) => Text = month.AddMonths(-1).ToString(format);
-            next.Click += (s, e) => Text = month.AddMonths(1).ToString(format);
-            DockPanel.SetDock(prev, Dock.Left);
-            DockPanel.SetDock(next, Dock.Right);
-            var panel = new DockPanel();
-            panel.Children.Add(prev);
-            panel.Children.Add(next);
-            panel.Children.Add(label);
-            Content = panel;
-            label.Text = month.ToString(format);
+            var label = new FrameworkElementFactory(typeof(TextBlock));
+            label.SetValue(VerticalAlignmentProperty, VerticalAlignment.Center);
+            label.SetValue(HorizontalAlignmentProperty, HorizontalAlignment.Center);
+            label.SetBinding(TextBlock.TextProperty, new Binding("SelectedDate") { RelativeSource = RelativeSource.TemplatedParent, StringFormat = format });
+            var panel = new FrameworkElementFactory(typeof(DockPanel));
+            panel.AppendChild(StepButton("<", -1, Dock.Left));
+            panel.AppendChild(StepButton(">", 1, Dock.Right));
+            panel.AppendChild(label);
+            Template = new ControlTemplate(typeof(DatePicker)) { VisualTree = panel };
+            SelectedDate = new DateTime(DateTime.Today.Year, DateTime.Today.Month, 1);
         }
 
-        public string Text
+        private FrameworkElementFactory StepButton(string content, int months, Dock dock)
         {
-            get { return label.Text; }
-            set
-            {
-                month = DateTime.ParseExact(value, format, CultureInfo.InvariantCulture);
-                label.Text = value;
-            }
+            var button = new FrameworkElementFactory(typeof(Button));
+            button.SetValue(ContentControl.ContentProperty, content);
+            button.SetValue(WidthProperty, 24.0);
+            button.SetValue(DockPanel.DockProperty, dock);
+            button.AddHandler(Button.ClickEvent, new RoutedEventHandler((s, e) => SelectedDate = SelectedDate.Value.AddMonths(months)));
+            return button;
+        }
+
+        public new string Text
+        {
+            get { return SelectedDate.Value.ToString(format); }
+            set { SelectedDate = DateTime.ParseExact(value, format, CultureInfo.InvariantCulture); }
         }
     }
 }

@@ -16,13 +16,10 @@ namespace SoltaTix.Dialog
     {
         private AddOrderCashierPage parentPage;
         /// <summary>
-        /// One synthetic click event is reused for every forwarded button press. Its RoutedEvent is
-        /// set to Button.ClickEvent so that RaiseEvent runs the page's Click handlers.
+        /// One synthetic click event is reused for every forwarded button press. It is plain
+        /// RoutedEventArgs for Button.ClickEvent, so RaiseEvent runs the page's Click handlers.
         /// </summary>
-        private MouseButtonEventArgs clickEvent = new MouseButtonEventArgs(Mouse.PrimaryDevice, 0, MouseButton.Left)
-        {
-            RoutedEvent = Button.ClickEvent
-        };
+        private RoutedEventArgs clickEvent = new RoutedEventArgs(Button.ClickEvent);
 
         private int userId = 0;
 

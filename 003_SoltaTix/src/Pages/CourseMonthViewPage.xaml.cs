@@ -37,9 +37,9 @@ namespace SoltaTix.Pages
         }
 
         /// <summary>
-        /// Cell width for seven columns less 10 px of spacing each, so a 770 px page gives 100 px
-        /// cells. It is read while cells are built, so a later resize leaves existing cells
-        /// unchanged.
+        /// Seven columns less 10 px of spacing each, so a 770 px page gives 100 px. The view lays
+        /// the cells and headings out in seven equal columns of the width left after margin and
+        /// scroll bar, so this value does not size them.
         /// </summary>
         public double DayWidth { get { return this.ActualWidth / 7.0 - 10; } }
 
