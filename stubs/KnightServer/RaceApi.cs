@@ -66,12 +66,16 @@ namespace KnightServer
             if (m == null) return Server.Fail(-1, "会员码无效");
             var amount = r.Dec("total_amount");
             if (amount <= 0) return Server.Fail(-1, "支付金额错误");
-            var raceMember = new { userid = m.id, m.nickname, m.mobile, memberBalance = m.balance < amount ? m.balance : m.balance - amount };
             if (m.balance < amount)
-                return new { status = -69634, message = "用户余额不足!", raceMember };
+                return new { status = -69634, message = "用户余额不足!", raceMember = RaceMember(m) };
             m.balance -= amount;
             var t = store.NewTrade(3, r["out_trade_no"], amount, m.id);
-            return new { status = 1, t.trade_no, gmtPayment = t.time.ToString("yyyy-MM-dd HH:mm:ss"), raceMember };
+            return new { status = 1, t.trade_no, gmtPayment = t.time.ToString("yyyy-MM-dd HH:mm:ss"), raceMember = RaceMember(m) };
+        }
+
+        static object RaceMember(Member m)
+        {
+            return new { userid = m.id, m.nickname, m.mobile, memberBalance = m.balance };
         }
 
         /// <summary>Refunds at most what is left of the payment on that trade; stored value goes back to the member.</summary>
