@@ -30,6 +30,14 @@ namespace Enterprise.Tests
             lock (server) return read(server.Store);
         }
 
+        /// <summary>Runs the action while the stand-in cannot be reached.</summary>
+        protected static void Unreachable(Action action)
+        {
+            server.Stop();
+            try { action(); }
+            finally { server.Start(); }
+        }
+
         protected Backend()
         {
             server.Reset();

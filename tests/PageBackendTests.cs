@@ -192,6 +192,15 @@ namespace Enterprise.Tests
             Assert.Equal(File.ReadAllBytes(file), new System.Net.WebClient().DownloadData(WebRequest.SysSourceRequest.Server_Image + newest.file_path));
             Assert.Equal(1, admin.DeleteActivityImage(new[] { newest.id }).Result.data);
             Assert.Equal(1, admin.ActivityImageList(null, null, 1, 20).Result.totalCount);
+
+            // an upload that cannot reach the backend still completes, as a failure
+            var failed = new TaskCompletionSource<CallResult>();
+            Unreachable(() =>
+            {
+                admin.Upload(file, null, r => failed.SetResult(r));
+                Assert.True(failed.Task.Wait(10000));
+            });
+            Assert.Equal(-1, failed.Task.Result.status);
         }
 
         [Fact]

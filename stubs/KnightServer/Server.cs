@@ -80,6 +80,12 @@ namespace KnightServer
             }) { IsBackground = true }.Start();
         }
 
+        /// <summary>Stops answering until Start is called again, as a backend that cannot be reached.</summary>
+        public void Stop()
+        {
+            listener.Stop();
+        }
+
         public void Dispose()
         {
             listener.Close();

@@ -559,9 +559,13 @@ namespace DAL.Model {
             string filePath,
             System.Net.UploadProgressChangedEventHandler progressChanged,
             Action<CallResult> complete) {
-            // e.Result is read without checking e.Error or e.Cancelled first. The completed body
-            // is decoded as UTF-8 JSON into a CallResult.
+            // A failed or cancelled upload has no e.Result; it completes with status -1. Otherwise
+            // the completed body is decoded as UTF-8 JSON into a CallResult.
             Request.UploadFile("UploadActivityImage", filePath, progressChanged, (sender, e) => {
+                if (e.Error != null || e.Cancelled) {
+                    complete(new CallResult { status = -1, message = e.Error?.Message });
+                    return;
+                }
                 string value = System.Text.Encoding.UTF8.GetString(e.Result);
                 CallResult result = JsonConvert.DeserializeObject<CallResult>(value);
                 complete(result);
