@@ -40,6 +40,9 @@ namespace Enterprise.Tests
             Assert.Equal("新马场", RaceInfoManage.GetRaceInfo().name);
             Assert.Equal(new[] { "大众点评", "抖音" }, RaceInfoManage.GetOtherTypes().OrderBy(t => t.id).Select(t => t.name));
             Assert.Equal(new[] { 21 }, Shop.Leaves().Select(p => p.id));
+            // a download that fails part way keeps the projects already there
+            Assert.ThrowsAny<System.Exception>(() => RaceInfoManage.UpdateProject(new[] { new Cash_Projects { id = 3, parentid = 0, name = "住宿" }, null }));
+            Assert.Equal(new[] { 21 }, Shop.Leaves().Select(p => p.id));
 
             RaceInfoManage.InsertOrUpdate(26, "新马场", "13900000000", new[] { new DAL.Model.OtherPayType { id = 2, name = "抖音" } });
             Assert.Equal(2, Assert.Single(RaceInfoManage.GetOtherTypes()).id);

@@ -23,8 +23,7 @@ namespace DAL
                 }
                 else
                 {
-                    // Changing the key of a tracked entity may be refused by Entity Framework when
-                    // the id differs from the stored one.
+                    // id is not the key (pid is), so a new venue id is simply stored.
                     oldObj.id = id;
                     oldObj.name = name;
                     oldObj.mobile = mobile;
@@ -84,12 +83,14 @@ namespace DAL
         public static void UpdateProject(Model.Cash_Projects[] datas)
         {
             using (DataContext.BaseEntities db = DataContext.BaseEntities.Create())
+            using (var trans = db.Database.BeginTransaction())
             {
                 DataContext.Projects[] projects = db.Projects.ToArray();
                 foreach (var p in projects)
                     db.Projects.Remove(p);
                 // Old rows are deleted and saved before the inserts so re-added ids do not clash
-                // with the rows being removed.
+                // with the rows being removed; both are committed together, so a failed insert
+                // keeps the old rows.
                 db.SaveChanges();
                 foreach (var p in datas)
                 {
@@ -108,6 +109,7 @@ namespace DAL
                     });
                 }
                 db.SaveChanges();
+                trans.Commit();
             }
         }
         public static DataContext.OtherPayType[] GetOtherTypes()
