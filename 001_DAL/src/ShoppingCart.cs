@@ -247,9 +247,9 @@ namespace DAL
 
             // The ratio is applied to each list price so every project gets the same share of the
             // cut. Example: prices 100 and 200 with projectIncome 150 give discount 0.5, incomes
-            // 50 and 100. An empty cart or a zero total project price makes this a division by
-            // zero.
-            var discount = projectIncome / totalProjectPrice;
+            // 50 and 100. With a zero total project price (or an empty cart) projectIncome can only
+            // be 0, and every income is set to 0.
+            var discount = totalProjectPrice == 0 ? 0 : projectIncome / totalProjectPrice;
             decimal sum;
             sum = 0;
             for (var i = 0; i < items.Count; i++)
@@ -277,6 +277,7 @@ namespace DAL
             // An empty cart is rejected so that no order is saved without items.
             if (items.Count == 0) throw new Exception("购物车为空");
             using (var entity = BaseEntities.Create())
+            using (var trans = entity.Database.BeginTransaction())
             {
                 try
                 {
@@ -295,7 +296,8 @@ namespace DAL
                         synch = false,
                     });
                     // The order row is saved first, then the project rows that refer to its id are
-                    // added and saved in a second call.
+                    // added and saved in a second call; both are committed together, so a failed
+                    // second save leaves no order behind.
                     entity.SaveChanges();
                     //添加订单项目
                     foreach (var p in items)
@@ -317,6 +319,7 @@ namespace DAL
                         });
                     }
                     entity.SaveChanges();
+                    trans.Commit();
                     return OrderManage.GetOrderDetail(order.id);
                 }
                 catch (System.Data.Entity.Validation.DbEntityValidationException ex)
@@ -427,9 +430,17 @@ namespace DAL
                     price = p.project.price,
                 }).ToArray();
                 var result = await admin.DiscountApply(input);
+                // A refused apply (status 0) attaches no audit, so the cart stays unlocked.
+                if (result.status <= 0)
+                {
+                    if (callback != null) callback(result);
+                    return;
+                }
 
                 // The audit is attached only after the apply call returns. Until then isLock is
-                // false and the cart can still be edited.
+                // false and the cart can still be edited. An audit still pending from an earlier
+                // submit stops polling when this one replaces it.
+                if (this.audit != null) this.audit.stop();
                 this.audit = new Audit(admin, this)
                 {
                     auditId = result.data,
