@@ -85,39 +85,48 @@ namespace DAL
         public static void PayComplete(Admin admin, Guid orderId, decimal payAmount, PayID payId, DateTime paymentTime, decimal cashPay = 0, decimal cashChange = 0, int subTypeId = 0, string subTypeName = "", string tradeNo = null)
         {
             var entity = BaseEntities.Create();
-            var order = entity.OrderInfo.SingleOrDefault(p => p.id == orderId);
-            entity.OrderPayment.Add(new OrderPayment
+            OrderInfo order;
+            bool flag;
+            try
             {
-                pid = Guid.NewGuid(),
-                orderId = order.id,
-                paymentId = (int)payId,
-                subTypeId = subTypeId,
-                subTypeName = subTypeName,
-                paymentStatus = (int)PayStatus.Pay,
-                paymentTime = paymentTime,
-                payAmount = payAmount,
-                tradeNo = tradeNo ?? "",
-                cashPay = payId == PayID.Cash ? cashPay : decimal.Zero,
-                cashChange = payId == PayID.Cash ? cashChange : decimal.Zero
-            });
+                order = entity.OrderInfo.SingleOrDefault(p => p.id == orderId);
+                entity.OrderPayment.Add(new OrderPayment
+                {
+                    pid = Guid.NewGuid(),
+                    orderId = order.id,
+                    paymentId = (int)payId,
+                    subTypeId = subTypeId,
+                    subTypeName = subTypeName,
+                    paymentStatus = (int)PayStatus.Pay,
+                    paymentTime = paymentTime,
+                    payAmount = payAmount,
+                    tradeNo = tradeNo ?? "",
+                    cashPay = payId == PayID.Cash ? cashPay : decimal.Zero,
+                    cashChange = payId == PayID.Cash ? cashChange : decimal.Zero
+                });
 
-            var realAmount = order.real_amount + payAmount;
-            // The status is set from the running total. Paying 60 and then 40 on a 100 order gives
-            // InPayment after the first call and Completed after the second. Overpaying also
-            // counts as Completed.
-            order.orderStatus = (int)(realAmount >= order.pay_amount ? OrderStatus.Pay : OrderStatus.PartPay);
-            order.real_amount = realAmount;
-            // Clearing synch marks the order as changed since the last upload, so UpdateOrder
-            // picks it up again and sends it to the central server.
-            order.synch = false;
-            entity.SaveChanges();
+                var realAmount = order.real_amount + payAmount;
+                // The status is set from the running total. Paying 60 and then 40 on a 100 order gives
+                // InPayment after the first call and Completed after the second. Overpaying also
+                // counts as Completed.
+                order.orderStatus = (int)(realAmount >= order.pay_amount ? OrderStatus.Pay : OrderStatus.PartPay);
+                order.real_amount = realAmount;
+                // Clearing synch marks the order as changed since the last upload, so UpdateOrder
+                // picks it up again and sends it to the central server.
+                order.synch = false;
+                entity.SaveChanges();
 
-            //马匹\教练锁定投注
-            bool flag = order.orderStatus == (int)OrderStatus.Pay && entity.Order_Projects
-                .Count(p => p.orderid == order.id && (p.project_type == (int)ProjectTypes.Horse || p.project_type == (int)ProjectTypes.Coach) && p.online) > 0;
-            // The context is disposed before the remote lock call and the background upload. Both
-            // work only from values already loaded into the order object.
-            entity.Dispose();
+                //马匹\教练锁定投注
+                flag = order.orderStatus == (int)OrderStatus.Pay && entity.Order_Projects
+                    .Count(p => p.orderid == order.id && (p.project_type == (int)ProjectTypes.Horse || p.project_type == (int)ProjectTypes.Coach) && p.online) > 0;
+            }
+            finally
+            {
+                // The context is disposed, also when the save throws, before the remote lock call
+                // and the background upload. Both work only from values already loaded into the
+                // order object.
+                entity.Dispose();
+            }
             if (flag)
             {
                 try
@@ -164,41 +173,48 @@ namespace DAL
         public static void Refund(Guid orderId, PayID payId, Admin admin)
         {
             var entity = BaseEntities.Create();
-            var order = entity.OrderInfo.SingleOrDefault(p => p.id == orderId);
-            var pays = entity.OrderPayment.Where(p => p.orderId == order.id).ToArray();
-            // SingleOrDefault throws if the order has two payments with the same method. With
-            // none, nothing changes except the save.
-            var pay =  pays.SingleOrDefault(p => p.paymentId == (int)payId);
-            if (pay != null)
+            OrderInfo order;
+            try
             {
-                pay.paymentStatus = (int)PayStatus.Refunded;
-                pay.refund_by = admin.userId;
-                pay.refund_on = DateTime.Now;
-                pay.refundAmount = pay.payAmount;
-                order.refunder = admin.realName;
-                order.refund_by = admin.userId;
-                order.refund_on = DateTime.Now;
-
-                order.synch = false;
-                // The whole payment amount is taken back, with no partial refund, so real_amount
-                // drops by exactly what this payment added.
-                order.real_amount -= pay.payAmount;
-                // The status is moved back only once every payment on the order is refunded. A
-                // partial refund leaves InPayment or Completed as it was.
-                if (pays.Count(p => p.paymentStatus == (int)PayStatus.Refunded) == pays.Length)
+                order = entity.OrderInfo.SingleOrDefault(p => p.id == orderId);
+                var pays = entity.OrderPayment.Where(p => p.orderId == order.id).ToArray();
+                // SingleOrDefault throws if the order has two payments with the same method. With
+                // none, nothing changes except the save.
+                var pay =  pays.SingleOrDefault(p => p.paymentId == (int)payId);
+                if (pay != null)
                 {
-                    if (order.orderStatus == (int)OrderStatus.PartPay)
+                    pay.paymentStatus = (int)PayStatus.Refunded;
+                    pay.refund_by = admin.userId;
+                    pay.refund_on = DateTime.Now;
+                    pay.refundAmount = pay.payAmount;
+                    order.refunder = admin.realName;
+                    order.refund_by = admin.userId;
+                    order.refund_on = DateTime.Now;
+
+                    order.synch = false;
+                    // The whole payment amount is taken back, with no partial refund, so real_amount
+                    // drops by exactly what this payment added.
+                    order.real_amount -= pay.payAmount;
+                    // The status is moved back only once every payment on the order is refunded. A
+                    // partial refund leaves InPayment or Completed as it was.
+                    if (pays.Count(p => p.paymentStatus == (int)PayStatus.Refunded) == pays.Length)
                     {
-                        order.orderStatus = (int)OrderStatus.UnPay;
-                    }
-                    else if (order.orderStatus == (int)OrderStatus.Pay)
-                    {
-                        order.orderStatus = (int)OrderStatus.Refunded;
+                        if (order.orderStatus == (int)OrderStatus.PartPay)
+                        {
+                            order.orderStatus = (int)OrderStatus.UnPay;
+                        }
+                        else if (order.orderStatus == (int)OrderStatus.Pay)
+                        {
+                            order.orderStatus = (int)OrderStatus.Refunded;
+                        }
                     }
                 }
+                entity.SaveChanges();
             }
-            entity.SaveChanges();
-            entity.Dispose();
+            finally
+            {
+                entity.Dispose();
+            }
 
             // Only an order that reaches Canceled is pushed to the server here. UnPayment orders
             // are not among the statuses that UpdateOrder sends.
