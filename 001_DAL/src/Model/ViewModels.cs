@@ -275,10 +275,8 @@ namespace DAL.Model
                  
                 // Counts whole days between midnights, so any visit earlier today gives 0 and a
                 // visit yesterday gives 1, whatever the hour. A future lastArriveDate yields a
-                // negative count. TimeSpan.Days truncates toward zero, so a time-of-day on
-                // lastArriveDate can make a past visit read one day short: arriving on the 3rd at
-                // 10:00, viewed on the 5th, gives 1.
-                return string.Format("距离上次到店{0}天", (DateTime.Today - lastArriveDate.Value).Days);
+                // negative count.
+                return string.Format("距离上次到店{0}天", (DateTime.Today - lastArriveDate.Value.Date).Days);
             }
         }
 
@@ -337,9 +335,8 @@ namespace DAL.Model
                 if (!lastArriveDate.HasValue) return "-";
 
                 // Same day arithmetic as UserInfoDetail.lastArriveLength, including the negative
-                // result for a future date and the truncation when lastArriveDate carries a time;
-                // keep the two in step if either changes.
-                return string.Format("距离上次到店{0}天", (DateTime.Today - lastArriveDate.Value).Days);
+                // result for a future date; keep the two in step if either changes.
+                return string.Format("距离上次到店{0}天", (DateTime.Today - lastArriveDate.Value.Date).Days);
             }
         }
     }
