@@ -202,14 +202,14 @@ namespace WebRequest {
       reqStream.Close();
       //HttpWebResponse为WebResponse子类
       try {
-        // The response and reader are never disposed. The connection is held until the garbage
-        // collector frees it.
-        HttpWebResponse resp = req.GetResponse() as HttpWebResponse;
-        Stream stream = resp.GetResponseStream();
-        StreamReader sr = new StreamReader(stream, encoding);
-        string result = sr.ReadToEnd();
+        // The response and reader are disposed, so the connection goes back to the pool.
+        using (HttpWebResponse resp = req.GetResponse() as HttpWebResponse) {
+          using (StreamReader sr = new StreamReader(resp.GetResponseStream(), encoding)) {
+            string result = sr.ReadToEnd();
 
-        return result;
+            return result;
+          }
+        }
       }
       catch (WebException e) {
         // The error body is read and then thrown away. The caller only gets the WebException.

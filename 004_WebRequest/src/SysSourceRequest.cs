@@ -88,12 +88,12 @@ namespace WebRequest {
         }
 
         LogManager.GetCurrentClassLogger().Trace("开始下载图片："+url);
-        // The stream and the Bitmap are never disposed. System.Drawing needs the stream to stay
-        // open for the Bitmap's whole life.
-        Stream stream = HttpRequestHelper.GetStream(url);
+        // The stream and the Bitmap are disposed when the method ends. System.Drawing needs the
+        // stream to stay open for the Bitmap's whole life, which ends here.
+        using Stream stream = HttpRequestHelper.GetStream(url);
 
         //  全部流 转为图片
-        System.Drawing.Bitmap bum = new System.Drawing.Bitmap(stream);
+        using System.Drawing.Bitmap bum = new System.Drawing.Bitmap(stream);
 
 
 
@@ -114,6 +114,8 @@ namespace WebRequest {
 
         using(MemoryStream ms = new MemoryStream()) {
           bum.Save(ms,System.Drawing.Imaging.ImageFormat.Png);
+          // Saving leaves the position at the end; the image is decoded from the start.
+          ms.Position = 0;
           image.BeginInit();
           image.StreamSource = ms;
           // With OnLoad, the pixels are decoded during EndInit, so disposing the MemoryStream
