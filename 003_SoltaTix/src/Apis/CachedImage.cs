@@ -35,9 +35,9 @@ namespace SoltaTix.Apis
             if (string.IsNullOrEmpty(url))
                 url = "/resources/defaultImage.jpg";
             //拿出文件名称
-            string filename = Path.GetFileName(url);
+            string filename = isAbsolute(url) ? null : Path.GetFileName(url);
             //拿出目录名称
-            string dirname = Path.GetDirectoryName(url);
+            string dirname = isAbsolute(url) ? null : Path.GetDirectoryName(url);
             //组织出请求路径
             string request_url = string.Format("{0}/{1}", dirname, filename);
             //本地缓存路径
@@ -46,7 +46,7 @@ namespace SoltaTix.Apis
             if (isAbsolute(url))
             {
                 //执行下载
-                WebRequest.SysSourceRequest.DownloadImageAsync(request_url, null, (res) =>
+                WebRequest.SysSourceRequest.DownloadImageAsync(url, null, (res) =>
                 {
                     // Remote images are downloaded with a null cache path, so they are fetched
                     // every time and never written to the cache.
