@@ -76,9 +76,8 @@ namespace SoltaTix.Pages
             {
                 if (!string.IsNullOrEmpty(headurl))
                 {
-                    string file = System.IO.Path.GetFileName(headurl);
-                    string directory = System.IO.Path.GetDirectoryName(headurl);
-                    string url = string.Format("{0}/m_{1}", directory, file);
+                    int slash = headurl.LastIndexOf('/');
+                    string url = string.Format("{0}m_{1}", headurl.Substring(0, slash + 1), headurl.Substring(slash + 1));
                     KnightCore.DownloadImage(url, img => this.headImage = img);
                 }
             }
