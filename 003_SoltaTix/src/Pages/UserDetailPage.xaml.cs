@@ -147,8 +147,14 @@ namespace SoltaTix.Pages
                     visible = p.next_brand_resettime < DateTime.Now ? Visibility.Visible : Visibility.Collapsed
                 });
             }
-            catch
-            { }
+            catch (DAL.KnightNotLoginException)
+            {
+                App.Unlogin();
+            }
+            catch (Exception ex)
+            {
+                showMessage("错误", ex.Message);
+            }
         }
 
         private void Button_Click(object sender, RoutedEventArgs e)
