@@ -43,6 +43,11 @@ namespace SoltaTix.Dialog
         private void Commit_Click(object sender, RoutedEventArgs e)
         {
             var data = App.admin.OrderRemarkCommit(_orderDetail.orderNO, tbMobile.Text, tbRemark.Text);
+            if (data == null)
+            {
+                MessageBox.Show("备注提交失败", "提示", MessageBoxButton.OK);
+                return;
+            }
             var result = new OrderRemark { id = data.id, ordercode = data.ordercode, mobile = data.mobile, remark = data.remark, creator = data.creator, create_by = data.create_by, create_on = data.create_on };
             using(BaseEntities entities = BaseEntities.Create())
             {
