@@ -38,6 +38,11 @@ namespace SoltaTix.Dialog
             try
             {
                 CallDataResult<ThirdPlantformReceipts> result = await App.admin.QueryReceiptInfo_DianPing(Value);
+                if (result.data == null)
+                {
+                    MessageBox.Show(result.message, "错误", MessageBoxButton.OK, MessageBoxImage.Hand);
+                    return;
+                }
                 Close();
                 // Status 204 opens the detail in receipt mode (already redeemed). The platform
                 // name is passed where the detail dialog shows the pay id.
