@@ -90,7 +90,7 @@ namespace SoltaTix
         /// </summary>
         private void txtUsername_KeyDown(object sender, System.Windows.Input.KeyEventArgs e)
         {
-            if (e.Key == System.Windows.Input.Key.Return)
+            if (e.Key == System.Windows.Input.Key.Return && this.button.IsEnabled)
                 this.button_Click(null, null);
         }
 	}
