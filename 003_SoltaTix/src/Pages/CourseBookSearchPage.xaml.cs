@@ -109,7 +109,7 @@ namespace SoltaTix.Pages
             dpStartDate.SelectedDate = _startDate = DateTime.Now.Date;
             dpEndDate.SelectedDate = _endDate = DateTime.Now.Date;
             rbToday.IsChecked = true;
-            ocStatus[0].isChecked = true;
+            foreach (var radio in ocStatus) radio.isChecked = radio.value == 1;
             tbKeyword.Text = _keyword = "";
             _pageIndex = 1;
         }
