@@ -129,6 +129,8 @@ namespace SoltaTix.Pages
                 }
             } catch (Exception ex) {
                 NLog.LogManager.GetCurrentClassLogger().Error(ex, "GetHorseInfo异常");
+                App.mainWindow.LoadingHide();
+                MessageBox.Show(ex.Message, "错误", MessageBoxButton.OK, MessageBoxImage.Hand);
             }
         }
 
