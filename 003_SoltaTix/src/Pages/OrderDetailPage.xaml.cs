@@ -46,8 +46,8 @@ namespace SoltaTix.Pages
 
                 var r = await App.admin.GetOrderDetailAsync(this.orderId);
 
-                // The overlay is hidden only after a completed call; if the await throws,
-                // including on logout, LoadingHide is never reached.
+                // The overlay is hidden here after a completed call; if the await throws, the
+                // catches below hide it.
                 App.mainWindow.LoadingHide();
                 // A non-positive status leaves every field blank and data null, which makes the
                 // refund handler do nothing.
@@ -115,6 +115,11 @@ namespace SoltaTix.Pages
             {
                 App.Unlogin();
                 return;
+            }
+            catch (Exception ex)
+            {
+                App.mainWindow.LoadingHide();
+                MessageBox.Show(ex.Message, "错误", MessageBoxButton.OK, MessageBoxImage.Error);
             }
         }
 
