@@ -169,8 +169,8 @@ namespace SoltaTix.Pages
             }
             catch (Exception ex)
             {
-                // The loading overlay can stay up here if OrderRefundAsync throws after
-                // LoadingShow.
+                // Hides the overlay left up when OrderRefundAsync throws after LoadingShow.
+                App.mainWindow.LoadingHide();
                 MessageBox.Show(ex.Message, "退款失败", MessageBoxButton.OK, MessageBoxImage.Error);
             }
 
