@@ -42,9 +42,15 @@ namespace SoltaTix.Controls
                     Process.Start("https://cash.example/#/?code=" + result.data.code);
                 }
             }
+            catch (KnightNotLoginException)
+            {
+                App.Unlogin();
+            }
             catch (Exception err)
             {
                 NLog.LogManager.GetCurrentClassLogger().Error(err, "GetAuthorCode异常");
+                App.mainWindow.LoadingHide();
+                MessageBox.Show(err.Message, "错误", MessageBoxButton.OK, MessageBoxImage.Hand);
             }
         }
 
