@@ -98,7 +98,7 @@ namespace SoltaTix.Pages
             navigateList.Add("渠道分析", new NavigatePageModel(undoneReportPage));
 
             // Only the revenue tab holds the radio-button keys; on other tabs, picking a radio
-            // button looks up a missing key and throws.
+            // button finds no page and leaves the frame as it is.
             navigateList["营收统计"].Add("今日统计", curDayStatisticsPage);
             navigateList["营收统计"].Add("已日结统计", alreadySettlementPage);
 
@@ -123,7 +123,7 @@ namespace SoltaTix.Pages
             if (string.IsNullOrEmpty(pageName)) 
                 page = navigateList[curModelName].DefaultPage;
             else
-                page = navigateList[curModelName][pageName];
+                navigateList[curModelName].TryGetValue(pageName, out page);
             if (page == null) return;
 
             FrameBox.Content = page;
@@ -151,9 +151,9 @@ namespace SoltaTix.Pages
         /// <param name="e"></param>
         private void TabControl_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
-            // AddedItems is also filled when a nested selector raises SelectionChanged and the
-            // event bubbles up; then the item is not a TabItem and the null check drops it.
-            var tabItem = e.AddedItems[0] as TabItem;
+            // SelectionChanged also bubbles up from nested selectors, with a non-TabItem or no
+            // added item at all; the null check drops both.
+            var tabItem = e.AddedItems.Count > 0 ? e.AddedItems[0] as TabItem : null;
             if (tabItem == null) return;
             if (string.IsNullOrEmpty(tabItem.Header.ToString())) return;
             curModelName = tabItem.Header.ToString();
