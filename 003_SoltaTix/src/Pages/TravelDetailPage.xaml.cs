@@ -262,6 +262,11 @@ namespace SoltaTix.Pages
             {
                 App.Unlogin();
             }
+            catch (Exception ex)
+            {
+                MessageBox.Show(ex.Message, "加载失败", MessageBoxButton.OK, MessageBoxImage.Error);
+            }
+            finally { App.mainWindow.LoadingHide(); }
         }
 
         string GetRideCardOwnerDisplay(int val)
@@ -375,6 +380,10 @@ namespace SoltaTix.Pages
                 {
                     App.Unlogin();
                 }
+                catch (Exception ex)
+                {
+                    MessageBox.Show(ex.Message, "行程确认失败", MessageBoxButton.OK, MessageBoxImage.Error);
+                }
                 finally { App.mainWindow.LoadingHide(); }
             }
         }
@@ -415,6 +424,7 @@ namespace SoltaTix.Pages
 
         private void btnUser_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
+            if (user == null) return;
             App.mainWindow.navigate(new UserDetailPage(user.id, this));
         }
     }
