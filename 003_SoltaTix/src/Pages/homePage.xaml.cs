@@ -103,6 +103,7 @@ namespace SoltaTix.Pages
             }
             catch (Exception ex)
             {
+                App.mainWindow.LoadingHide();
                 NLog.LogManager.GetCurrentClassLogger().Error(ex, "GetHorseInfo异常");
             }
         }
@@ -177,6 +178,7 @@ namespace SoltaTix.Pages
             }
             catch (Exception ex)
             {
+                App.mainWindow.LoadingHide();
                 NLog.LogManager.GetCurrentClassLogger().Error(ex, "GetHorseInfo异常");
             }
         }
