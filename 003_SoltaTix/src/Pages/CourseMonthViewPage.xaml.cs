@@ -150,6 +150,7 @@ namespace SoltaTix.Pages
             }
             catch (Exception ex)
             {
+                App.mainWindow.LoadingHide();
                 NLog.LogManager.GetCurrentClassLogger().Error(ex, "MonthCourseSchedule异常");
             }
             return null;
