@@ -108,6 +108,7 @@ namespace SoltaTix.Pages
 
         private void btnDateSearch_MouseDown(object sender, MouseButtonEventArgs e)
         {
+            if (this.dpStartDate.SelectedDate == null || this.dpEndDate.SelectedDate == null) return;
             this._startDate = this.dpStartDate.SelectedDate.Value;
             this._endDate = this.dpEndDate.SelectedDate.Value;
             // A manual range no longer matches any quick-date preset, so all of them are cleared.
