@@ -32,7 +32,7 @@ namespace SoltaTix.Pages
             {
                 DateTime h14 = new DateTime(dateTime.Year, dateTime.Month, dateTime.Day, 14, 0, 0);
                 this.date = dateTime.ToString("yyyy.MM.dd");
-                this.time = (dateTime <= h14 ? "14:00前" : "14:00后");
+                this.time = (dateTime < h14 ? "14:00前" : "14:00后");
                 // Key is the day as yyyyMMdd followed by 00, plus 1 from 14:00 on, so day digits D
                 // give D00 for the morning and D01 for the afternoon. It must match GetKey, or
                 // loaded items will never join an existing group.
