@@ -262,10 +262,13 @@ namespace SoltaTix.Pages
                     borderBottom.Visibility = System.Windows.Visibility.Hidden;
                 }
             }
-            catch (Exception)
+            catch (Exception err)
             {
                 App.mainWindow.LoadingHide();
                 gifStop();
+                // A failed page can be fetched again by the next scroll to the bottom.
+                if (more) scroll.Tag = pageIndex;
+                MessageBox.Show(err.Message, "加载失败", MessageBoxButton.OK, MessageBoxImage.Error);
             }
         }
 
@@ -293,6 +296,8 @@ namespace SoltaTix.Pages
                 int i = Convert.ToInt32(scroll.Tag);
                 if (i > 0)
                 {
+                    // No further page is fetched until this one ends and sets the next.
+                    scroll.Tag = 0;
                     Bind(i, true);
                 }
             }
