@@ -47,8 +47,9 @@ namespace SoltaTix.Pages
 		/// <summary>
 		/// Loads the order detail and then the course sessions. It runs again after a refund, after
 		/// a trip confirmation and after a session dialog returns true, which is why itemSource is
-		/// cleared before it is refilled. Only a not-logged-in error is caught here; LoadingHide
-		/// runs before the status check, so a failed status leaves the page unchanged.
+		/// cleared before it is refilled. A not-logged-in error logs out and any other error is
+		/// shown; LoadingHide runs before the status check, so a failed status leaves the page
+		/// unchanged.
 		/// </summary>
 		private async void Bind()
 		{
@@ -103,8 +104,7 @@ namespace SoltaTix.Pages
 					List<TravelVIPCourseBookDetailPage.StudentInfo> studentInfos = new List<TravelVIPCourseBookDetailPage.StudentInfo>();
 					this.itemSource.Clear();
 					CourseBookItemResult[] courseBookItemResultArray = callMulDataResult1.datas;
-					// A null datas array throws here; only a not-logged-in error is caught in this
-					// method.
+					// A null datas array throws here and is shown as a load failure.
 					for (int i = 0; i < courseBookItemResultArray.Length; i++)
 					{
 						CourseBookItemResult courseBookItemResult = courseBookItemResultArray[i];
@@ -129,6 +129,11 @@ namespace SoltaTix.Pages
 			catch (KnightNotLoginException knightNotLoginException)
 			{
 				App.Unlogin();
+			}
+			catch (Exception exception)
+			{
+				App.mainWindow.LoadingHide();
+				MessageBox.Show(exception.Message, "加载失败", MessageBoxButton.OK, MessageBoxImage.Hand);
 			}
 		}
 
