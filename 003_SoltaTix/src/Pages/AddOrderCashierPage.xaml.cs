@@ -823,10 +823,13 @@ namespace SoltaTix.Pages
                                     OrderManage.TimesUsed_Unlock(App.admin, orderInfo);
                                     OrderManage.Refund(orderInfo.orderId, PayID.RaceMember, App.admin);
                                 }
+                                else
+                                    MessageBox.Show("储值支付部分退款失败！", "退款失败", MessageBoxButton.OK, MessageBoxImage.Error);
                             }
-                            catch
+                            catch (Exception ex)
                             {
                                 App.mainWindow.LoadingHide();
+                                MessageBox.Show(ex.Message, "退款失败", MessageBoxButton.OK, MessageBoxImage.Error);
                             }
                         }
 
