@@ -151,10 +151,12 @@ namespace SoltaTix.Pages
                 img.setImage(App.GetResourceStream(new Uri("/Resources/NewIcon.gif", UriKind.Relative)).Stream);
 
                 // Re-runs remind whenever the image's visibility changes, which is how an audit
-                // result arriving later gets animated and announced.
-                dpd.AddValueChanged(img, (o, arg) =>
-                    remind(o as GifImage)
-                );
+                // result arriving later gets animated and announced. It is added on the first load
+                // only, so a page shown again does not remind once per load.
+                if (!loaded)
+                    dpd.AddValueChanged(img, (o, arg) =>
+                        remind(o as GifImage)
+                    );
                 remind(img);
             }
             // Only from this point on may SelectionChanged show reminder dialogs.
