@@ -132,10 +132,14 @@ namespace SoltaTix.Pages
 
         private void txtMoney_PreviewTextInput(object sender, TextCompositionEventArgs e)
         {
-            // Checks the text as it would look after the keystroke and rejects the keystroke if
-            // that fails, e.g. a third decimal digit or a leading zero before another digit.
-            string text = ((TextBox)sender).Text + e.Text;
-            e.Handled = !vertify(text);
+            // Checks the text as it would look after the keystroke, typed over the selection at the
+            // caret, and rejects the keystroke if that fails, e.g. a third decimal digit or a leading
+            // zero before another digit. Zero passes here so that "0.5" can be typed; the button
+            // still needs vertify.
+            TextBox box = (TextBox)sender;
+            string text = box.Text.Remove(box.SelectionStart, box.SelectionLength).Insert(box.SelectionStart, e.Text);
+            decimal value;
+            e.Handled = !(rx.IsMatch(text) && decimal.TryParse(text, out value) && value <= balance);
         }
 
         private void Button_Click(object sender, RoutedEventArgs e)
