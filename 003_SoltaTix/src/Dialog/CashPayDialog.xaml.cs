@@ -71,7 +71,8 @@ namespace SoltaTix.Dialog
                     DialogResult = false;
                     break;
                 case "Confirm":
-                    if (this.txtValue.Text == "") return;
+                    // Pasted text can skip the input filter, so anything off the pattern is ignored.
+                    if (!rxMoney.IsMatch(this.txtValue.Text)) return;
 
                     decimal income = decimal.Parse(this.txtValue.Text);
                     // The dialog stays open while the tendered amount is below the price, so
@@ -103,7 +104,8 @@ namespace SoltaTix.Dialog
 
         private void txtValue_TextChanged(object sender, TextChangedEventArgs e)
         {
-            if (this.txtValue.Text.Length > 0)
+            // Only text on the money pattern is parsed; pasted text that is not hides the change.
+            if (rxMoney.IsMatch(this.txtValue.Text))
             {
                 this.tbReturn.Visibility = Visibility.Visible;
                 decimal income = decimal.Parse(this.txtValue.Text);
@@ -116,7 +118,9 @@ namespace SoltaTix.Dialog
 
         private void txtValue_PreviewTextInput(object sender, TextCompositionEventArgs e)
         {
-            string str = ((TextBox)sender).Text + e.Text;
+            // The text as the keystroke leaves it, typed over the selection at the caret.
+            TextBox box = (TextBox)sender;
+            string str = box.Text.Remove(box.SelectionStart, box.SelectionLength).Insert(box.SelectionStart, e.Text);
             e.Handled = !rxMoney.IsMatch(str);
         }
     }
