@@ -67,8 +67,13 @@ namespace SoltaTix.Pages
                                                                                                                        };
                 itemsControl.ItemsSource = bindingData;
             }
-            catch(Exception)
+            catch(Exception ex)
             {
+                // The list is emptied so no earlier day's entries are shown under the new date.
+                itemsControl.ItemsSource = null;
+                tbLength.Text = "";
+                panelEmpty.Visibility = Visibility.Collapsed;
+                MessageBox.Show(ex.Message, "加载失败", MessageBoxButton.OK, MessageBoxImage.Error);
             }
             finally
             {
