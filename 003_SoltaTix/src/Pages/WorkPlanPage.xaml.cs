@@ -88,9 +88,9 @@ namespace SoltaTix.Pages
 
         private void dpStartDate_SelectedDateChanged(object sender, SelectionChangedEventArgs e)
         {
-            // Guards against reloading when the date is set to the value already shown;
-            // SelectedDate.Value below assumes the picker is never cleared.
-            if (selectDate == dpDate.SelectedDate) return;
+            // Skips a cleared picker, and guards against reloading when the date is set to the
+            // value already shown.
+            if (dpDate.SelectedDate == null || selectDate == dpDate.SelectedDate) return;
 
             selectDate = dpDate.SelectedDate.Value;
             loadData();
