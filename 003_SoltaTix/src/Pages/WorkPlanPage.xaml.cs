@@ -134,6 +134,8 @@ namespace SoltaTix.Pages
                     // success is reported.
                     MessageBox.Show("导出成功！");
                 }
+                else
+                    file.Dispose();
             }
             catch(Exception ex)
             {
