@@ -192,6 +192,8 @@ namespace SoltaTix.Pages
                     }
                     System.Windows.MessageBox.Show("导出成功！");
                 }
+                else
+                    stream.Dispose();
             }
             catch (Exception exce)
             {
