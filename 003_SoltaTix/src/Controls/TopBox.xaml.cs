@@ -25,6 +25,9 @@ namespace SoltaTix.Controls
             timer.Interval = new TimeSpan(0, 0, 0, 5);
             timer.Tick += new EventHandler(Timer_Tick);
             timer.Start();
+            // Stopped while the bar is off screen, so a closed window's timer no longer holds it.
+            this.Unloaded += (s, e) => timer.Stop();
+            this.Loaded += (s, e) => timer.Start();
         }
         private void Timer_Tick(object sender, EventArgs e)
         {
