@@ -26,6 +26,8 @@ namespace SoltaTix.Pages {
         private readonly ObservableCollection<CategoryItem> categoryList = new ObservableCollection<CategoryItem>();
         private Storyboard targetStoryboard;
         private bool loaded = false;
+        private GifImage[] images;
+        private readonly EventHandler remindChanged;
 
         private static readonly SolidColorBrush[] colors = new SolidColorBrush[]{
             new SolidColorBrush(Color.FromRgb(25, 139, 210)),
@@ -84,13 +86,15 @@ namespace SoltaTix.Pages {
             CategoryNode.ItemsSource = categoryList;
             ProjectNode.ItemsSource = projectList;
             this.Loaded += AddOrderPage_Loaded;
+            this.Unloaded += AddOrderPage_Unloaded;
+            remindChanged = (o, arg) => remind(o as GifImage);
         }
 
         private async void AddOrderPage_Loaded(object sender, RoutedEventArgs e) {
             var dpd = System.ComponentModel.DependencyPropertyDescriptor.FromProperty(UIElement.VisibilityProperty, typeof(Image));
             // Relies on each tab template's root panel holding a GifImage as its third child. A
             // template change breaks this cast.
-            var images = new GifImage[] {
+            images = new GifImage[] {
                 ((VisualTreeHelper.GetChild(tabItem1, 0) as Panel).Children[2] as GifImage),
                 ((VisualTreeHelper.GetChild(tabItem2, 0) as Panel).Children[2] as GifImage),
                 ((VisualTreeHelper.GetChild(tabItem3, 0) as Panel).Children[2] as GifImage),
@@ -99,7 +103,7 @@ namespace SoltaTix.Pages {
                 image.setImage(Application.GetResourceStream(new Uri("/Resources/NewIcon.gif", UriKind.Relative)).Stream);
                 // Watches Visibility on each tab's icon, so an audit result that arrives later
                 // starts the animation or the message.
-                dpd.AddValueChanged(image, (o, arg) => remind(o as GifImage));
+                dpd.AddValueChanged(image, remindChanged);
                 // Called once right away because visibility may already be set before the watcher
                 // is attached.
                 remind(image);
@@ -110,6 +114,16 @@ namespace SoltaTix.Pages {
 
             panelNode.Visibility = Visibility.Visible;
             panelChoose.Visibility = Visibility.Hidden;
+        }
+
+        /// <summary>
+        /// Loaded watches the icons again on every visit, so the watchers are dropped here; kept,
+        /// they would pile up and the static descriptor would hold the page after its window closes.
+        /// </summary>
+        private void AddOrderPage_Unloaded(object sender, RoutedEventArgs e) {
+            var dpd = System.ComponentModel.DependencyPropertyDescriptor.FromProperty(UIElement.VisibilityProperty, typeof(Image));
+            foreach (var image in images)
+                dpd.RemoveValueChanged(image, remindChanged);
         }
 
         /// <summary>
