@@ -35,6 +35,7 @@ namespace SoltaTix
                 AddColumn(conn, "OrderRemark", "create_on", "datetime");
 
                 SQLiteConnection newConn = (SQLiteConnection)((ICloneable)conn).Clone();
+                newConn.Dispose();
 
             }
         }
