@@ -50,6 +50,7 @@ namespace SoltaTix
             string sql = @"Pragma Table_Info(""" + tableName.Replace("\"", "\"\"") + @""")";
             SQLiteCommand comm = new SQLiteCommand(sql, conn);
             List<string> tinfo = new List<string>();
+            using (comm)
             using (SQLiteDataReader sqlRead = comm.ExecuteReader())
             {
                 while (sqlRead.Read())
@@ -66,8 +67,8 @@ namespace SoltaTix
             // single-quoted with embedded apostrophes doubled. The column type is appended
             // verbatim.
             string sql = @"ALTER TABLE """ + tableName.Replace("\"", "\"\"") + @""" ADD  '" + columnName.Replace("'", "''") + "' " + columnType;
-            SQLiteCommand comm = new SQLiteCommand(sql, conn);
-            comm.ExecuteNonQuery();
+            using (SQLiteCommand comm = new SQLiteCommand(sql, conn))
+                comm.ExecuteNonQuery();
             return true;
         }
 
