@@ -76,6 +76,7 @@ namespace SoltaTix
             SQLiteCommand command = new SQLiteCommand(strSql, conn);
             List<string> ColumnList = new List<string>();
 
+            using (command)
             using (var reader = command.ExecuteReader())
             {
 
@@ -95,8 +96,8 @@ namespace SoltaTix
             // ALTER TABLE ADD appends one column per statement, so each column costs its own call.
             string strSql = "ALTER TABLE " + tableName + " ADD  '" + columnName + "' " + columnType;
 
-            SQLiteCommand command = new SQLiteCommand(strSql, conn);
-            command.ExecuteNonQuery();
+            using (SQLiteCommand command = new SQLiteCommand(strSql, conn))
+                command.ExecuteNonQuery();
             return true;
         }
 
@@ -109,7 +110,8 @@ namespace SoltaTix
 
             SQLiteDataAdapter sda = new SQLiteDataAdapter(command);
             DataSet ds = new DataSet();
-            sda.Fill(ds);
+            using (command)
+                sda.Fill(ds);
 
             // count(*) always returns exactly one row, so indexing row 0 holds even when the table
             // is absent.
@@ -126,8 +128,8 @@ namespace SoltaTix
             // GUID PRIMARY KEY)".
             string strSql = "Create TABLE " + tableName + "("+ columnName + " " + columnType + " PRIMARY KEY)";
 
-            SQLiteCommand command = new SQLiteCommand(strSql, conn);
-            command.ExecuteNonQuery();
+            using (SQLiteCommand command = new SQLiteCommand(strSql, conn))
+                command.ExecuteNonQuery();
             return true;
         }
     }
