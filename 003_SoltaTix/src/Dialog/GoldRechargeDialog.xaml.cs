@@ -42,7 +42,7 @@ namespace SoltaTix.Dialog
         }
 
         /// <summary>
-        /// Any load failure is swallowed; the list stays empty and every pay button then does
+        /// A load failure is logged and shown; the list stays empty and every pay button then does
         /// nothing.
         /// </summary>
         async private void GoldRechargeDialog_Loaded(object sender, RoutedEventArgs e)
@@ -53,7 +53,11 @@ namespace SoltaTix.Dialog
                 foreach (var p in data.datas)
                     projectList.Add(new Project() { id = p.id, title = p.title, isChecked = false });
             }
-            catch { }
+            catch (Exception ex)
+            {
+                LogManager.GetCurrentClassLogger().Error(ex, "储值充值项目加载失败");
+                MessageBox.Show(ex.Message, "加载失败", MessageBoxButton.OK, MessageBoxImage.Error);
+            }
         }
 
         private void Grid_MouseMove(object sender, MouseEventArgs e)
