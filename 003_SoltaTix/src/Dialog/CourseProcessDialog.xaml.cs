@@ -185,6 +185,8 @@ namespace SoltaTix.Dialog
 
         private void btn_copyMobile_Click(object sender, RoutedEventArgs e)
         {
+            // Nothing to copy until the user info has arrived, or when the user has no mobile.
+            if (string.IsNullOrEmpty(_userNotifyInfo?.user_mobile)) return;
             Clipboard.SetText(_userNotifyInfo.user_mobile);
             MessageBox.Show("手机号已复制到剪切板");
         }
