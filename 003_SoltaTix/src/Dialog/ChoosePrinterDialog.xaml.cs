@@ -44,12 +44,12 @@ namespace SoltaTix.Dialog
         {
             List<string> list = new List<string>();
 
-            LocalPrintServer localPrintServer = new LocalPrintServer();
+            using (LocalPrintServer localPrintServer = new LocalPrintServer())
             // Only locally installed queues are listed. Connections to shared printers are not
             // included.
-            PrintQueueCollection printQueuesOnLocalServer = localPrintServer.GetPrintQueues(new[] { EnumeratedPrintQueueTypes.Local });
-            foreach (PrintQueue printer in printQueuesOnLocalServer)
-                list.Add(printer.Name);
+            using (PrintQueueCollection printQueuesOnLocalServer = localPrintServer.GetPrintQueues(new[] { EnumeratedPrintQueueTypes.Local }))
+                foreach (PrintQueue printer in printQueuesOnLocalServer)
+                    list.Add(printer.Name);
 
             return list;
         }
