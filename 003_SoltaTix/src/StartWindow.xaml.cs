@@ -177,6 +177,7 @@ namespace SoltaTix
         bool HanderDatabase(DAL.Model.CashDataBaseVersion[] versions)
         {
             string tempDatabasePath = Environment.CurrentDirectory + "\\Database\\temp\\";
+            DAL.DataContext.BaseEntities tempEntities = null;
             try
             {
                 if (versions.Length == 0)
@@ -186,7 +187,7 @@ namespace SoltaTix
                 if (!System.IO.Directory.Exists(tempDatabasePath))
                     System.IO.Directory.CreateDirectory(tempDatabasePath);
                 System.IO.File.Copy(databasePath + "Baselibrary.db", tempDatabasePath + "temp.db", true);
-                DAL.DataContext.BaseEntities tempEntities = new DAL.DataContext.BaseEntities("TempEntities");
+                tempEntities = new DAL.DataContext.BaseEntities("TempEntities");
                 foreach (var p in versions)
                 {
                     string sqlPath = string.Format("{0}{1}.sql", tempDatabasePath, p.version);
@@ -206,6 +207,9 @@ namespace SoltaTix
             catch (Exception ex)
             {
                 LogManager.GetCurrentClassLogger().Error(ex, "数据库升级失败");
+                // A failed script or a missing config row skips the Dispose above, which would
+                // leave the temp database open.
+                tempEntities?.Dispose();
                 return false;
             }
 
