@@ -32,7 +32,7 @@ namespace SoltaTix.Pages
             {
                 DateTime h14 = new DateTime(dateTime.Year, dateTime.Month, dateTime.Day, 14, 0, 0);
                 this.date = dateTime.ToString("yyyy.MM.dd");
-                this.time = (dateTime <= h14 ? "14:00前" : "14:00后");
+                this.time = (dateTime < h14 ? "14:00前" : "14:00后");
                 // Key is the day as yyyyMMdd followed by 00, plus 1 from 14:00 on, so day digits D
                 // give D00 for the morning and D01 for the afternoon. It must match GetKey, or
                 // loaded items will never join an existing group.
@@ -262,10 +262,13 @@ namespace SoltaTix.Pages
                     borderBottom.Visibility = System.Windows.Visibility.Hidden;
                 }
             }
-            catch (Exception)
+            catch (Exception err)
             {
                 App.mainWindow.LoadingHide();
                 gifStop();
+                // A failed page can be fetched again by the next scroll to the bottom.
+                if (more) scroll.Tag = pageIndex;
+                MessageBox.Show(err.Message, "加载失败", MessageBoxButton.OK, MessageBoxImage.Error);
             }
         }
 
@@ -293,6 +296,8 @@ namespace SoltaTix.Pages
                 int i = Convert.ToInt32(scroll.Tag);
                 if (i > 0)
                 {
+                    // No further page is fetched until this one ends and sets the next.
+                    scroll.Tag = 0;
                     Bind(i, true);
                 }
             }

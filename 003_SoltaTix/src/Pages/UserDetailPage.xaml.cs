@@ -76,9 +76,8 @@ namespace SoltaTix.Pages
             {
                 if (!string.IsNullOrEmpty(headurl))
                 {
-                    string file = System.IO.Path.GetFileName(headurl);
-                    string directory = System.IO.Path.GetDirectoryName(headurl);
-                    string url = string.Format("{0}/m_{1}", directory, file);
+                    int slash = headurl.LastIndexOf('/');
+                    string url = string.Format("{0}m_{1}", headurl.Substring(0, slash + 1), headurl.Substring(slash + 1));
                     KnightCore.DownloadImage(url, img => this.headImage = img);
                 }
             }
@@ -148,8 +147,14 @@ namespace SoltaTix.Pages
                     visible = p.next_brand_resettime < DateTime.Now ? Visibility.Visible : Visibility.Collapsed
                 });
             }
-            catch
-            { }
+            catch (DAL.KnightNotLoginException)
+            {
+                App.Unlogin();
+            }
+            catch (Exception ex)
+            {
+                showMessage("错误", ex.Message);
+            }
         }
 
         private void Button_Click(object sender, RoutedEventArgs e)

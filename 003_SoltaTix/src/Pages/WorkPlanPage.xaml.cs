@@ -67,8 +67,13 @@ namespace SoltaTix.Pages
                                                                                                                        };
                 itemsControl.ItemsSource = bindingData;
             }
-            catch(Exception)
+            catch(Exception ex)
             {
+                // The list is emptied so no earlier day's entries are shown under the new date.
+                itemsControl.ItemsSource = null;
+                tbLength.Text = "";
+                panelEmpty.Visibility = Visibility.Collapsed;
+                MessageBox.Show(ex.Message, "加载失败", MessageBoxButton.OK, MessageBoxImage.Error);
             }
             finally
             {
@@ -83,9 +88,9 @@ namespace SoltaTix.Pages
 
         private void dpStartDate_SelectedDateChanged(object sender, SelectionChangedEventArgs e)
         {
-            // Guards against reloading when the date is set to the value already shown;
-            // SelectedDate.Value below assumes the picker is never cleared.
-            if (selectDate == dpDate.SelectedDate) return;
+            // Skips a cleared picker, and guards against reloading when the date is set to the
+            // value already shown.
+            if (dpDate.SelectedDate == null || selectDate == dpDate.SelectedDate) return;
 
             selectDate = dpDate.SelectedDate.Value;
             loadData();
@@ -129,6 +134,8 @@ namespace SoltaTix.Pages
                     // success is reported.
                     MessageBox.Show("导出成功！");
                 }
+                else
+                    file.Dispose();
             }
             catch(Exception ex)
             {
