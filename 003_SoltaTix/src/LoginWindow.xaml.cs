@@ -51,6 +51,12 @@ namespace SoltaTix
 				LogManager.GetCurrentClassLogger().Error(ex2, "登录失败");
 				MessageBox.Show(ex2.Message, "登录失败", MessageBoxButton.OK, MessageBoxImage.Hand);
 			}
+			catch (Exception ex3)
+			{
+				// Any other failure also gives the button back, since Enter logs in only while it is enabled.
+				LogManager.GetCurrentClassLogger().Error(ex3, "登录失败");
+				MessageBox.Show(ex3.Message, "登录失败", MessageBoxButton.OK, MessageBoxImage.Hand);
+			}
 			this.button.Content = "登录";
 			this.button.IsEnabled = true;
 			if (App.admin != null)

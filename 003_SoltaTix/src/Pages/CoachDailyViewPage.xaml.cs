@@ -96,6 +96,7 @@ namespace SoltaTix.Pages
             }
             catch (Exception ex)
             {
+                App.mainWindow.LoadingHide();
                 NLog.LogManager.GetCurrentClassLogger().Error(ex, "DailyCoachBooks异常");
             }
             return null;
