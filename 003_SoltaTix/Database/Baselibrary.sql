@@ -1,4 +1,4 @@
--- 本地数据库 Database/Baselibrary.db 的表结构（与 001_DAL/src/DataContext/BaseEntities.cs 一致）。
+-- 本地数据库 Database/Baselibrary.db 的表结构（与 DAL/src/DataContext/BaseEntities.cs 一致）。
 -- 重建：sqlite3 Baselibrary.db < Baselibrary.sql
 CREATE TABLE Config(id INTEGER PRIMARY KEY, projectVersion int, printer nvarchar(200), version int NOT NULL DEFAULT 0);
 CREATE TABLE Manager(pid INTEGER PRIMARY KEY, id int NOT NULL, userName nvarchar(50), realName nvarchar(50), password nvarchar(100), salt nvarchar(20), token nvarchar(500), maxDiscount Decimal(9,2) NOT NULL DEFAULT 1);
