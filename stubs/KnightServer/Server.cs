@@ -1,7 +1,7 @@
 // Stand-in for the club backend that the cashier program calls at its `host` setting:
 // {host}CashAPI/{method}, {host}CashRaceAPI/{method}, {host}OrderInfo/{method} (POST forms answered with JSON)
 // and the image files under {host}imagePath/ and {host}thumbnails/.
-// Written from this repository's callers only (DAL, 003_SoltaTix). Every answer is computed from the request
+// Written from this repository's callers only (DAL, SoltaTix). Every answer is computed from the request
 // and an in-memory store seeded from KnightData.json beside this program; writes show in later reads.
 // Request signatures are not checked. The machine binding (BindMachine) is always refused: it is a licence check.
 using System;
