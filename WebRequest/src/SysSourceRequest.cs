@@ -93,7 +93,7 @@ namespace WebRequest {
         using Stream stream = HttpRequestHelper.GetStream(url);
 
         //  全部流 转为图片
-        using System.Drawing.Bitmap bum = new System.Drawing.Bitmap(stream);
+        using System.Drawing.Bitmap bitmap = new System.Drawing.Bitmap(stream);
 
 
 
@@ -107,13 +107,13 @@ namespace WebRequest {
             info.Directory.Create();
 
           //  保存
-          bum.Save(localPath,System.Drawing.Imaging.ImageFormat.Png);
+          bitmap.Save(localPath,System.Drawing.Imaging.ImageFormat.Png);
         }
 
         BitmapImage image = new BitmapImage();
 
         using(MemoryStream ms = new MemoryStream()) {
-          bum.Save(ms,System.Drawing.Imaging.ImageFormat.Png);
+          bitmap.Save(ms,System.Drawing.Imaging.ImageFormat.Png);
           // Saving leaves the position at the end; the image is decoded from the start.
           ms.Position = 0;
           image.BeginInit();
