@@ -97,10 +97,9 @@ namespace WebRequest {
           sbBody.Append("&");
         }
 
-        string tempDataStr = sbBody.ToString();
         // ASCII is enough here, because UrlEncode leaves only ASCII characters in values. This
         // assumes keys are ASCII too.
-        bytesBody = Encoding.ASCII.GetBytes(tempDataStr);
+        bytesBody = Encoding.ASCII.GetBytes(sbBody.ToString());
       }
 
 
@@ -118,8 +117,7 @@ namespace WebRequest {
         using (HttpWebResponse response = (HttpWebResponse)request.GetResponse()) {
           using (StreamReader myStreamReader = new StreamReader(response.GetResponseStream(), requestEncoding)) {
           // Response decoding is fixed to UTF-8 and ignores any charset the server sends.
-          string result = myStreamReader.ReadToEnd().ToString();
-          return result;
+          return myStreamReader.ReadToEnd();
           }
         }
 
@@ -205,9 +203,7 @@ namespace WebRequest {
         // The response and reader are disposed, so the connection goes back to the pool.
         using (HttpWebResponse resp = req.GetResponse() as HttpWebResponse) {
           using (StreamReader sr = new StreamReader(resp.GetResponseStream(), encoding)) {
-            string result = sr.ReadToEnd();
-
-            return result;
+            return sr.ReadToEnd();
           }
         }
       }
@@ -217,7 +213,7 @@ namespace WebRequest {
         if (webResponse != null) {
           using (Stream errStream = webResponse.GetResponseStream()) {
             using (StreamReader sr = new StreamReader(errStream, Encoding.UTF8)) {
-              string errorResult = sr.ReadToEnd();
+              sr.ReadToEnd();
             }
           }
         }
@@ -240,19 +236,18 @@ namespace WebRequest {
 
       using (HttpWebResponse response = (HttpWebResponse)request.GetResponse()) {
         using (StreamReader myStreamReader = new StreamReader(response.GetResponseStream(), requestEncoding)) {
-          string result = myStreamReader.ReadToEnd().ToString();
+          string result = myStreamReader.ReadToEnd();
           return JsonConvert.DeserializeObject<T>(result);
         }
       }
     }
-    #region MyRegion
+    #region 请求文件流
     /// <summary>
     /// 请求文件流
     /// </summary>
     /// <param name="url"></param>
     /// <returns></returns>
     public static Stream GetStream(string url) {
-      Encoding encoding = Encoding.UTF8;
       HttpWebRequest req = System.Net.WebRequest.Create(url) as HttpWebRequest;
       req.AllowAutoRedirect = true;
       req.CookieContainer = cookie;
@@ -262,15 +257,14 @@ namespace WebRequest {
       //HttpWebResponse为WebResponse子类
       try {
         HttpWebResponse resp = req.GetResponse() as HttpWebResponse;
-        Stream stream = resp.GetResponseStream();
-        return stream;
+        return resp.GetResponseStream();
       }
       catch (WebException e) {
         WebResponse webResponse = e.Response;
         if (webResponse != null) {
           using (Stream errStream = webResponse.GetResponseStream()) {
             using (StreamReader sr = new StreamReader(errStream, Encoding.UTF8)) {
-              string errorResult = sr.ReadToEnd();
+              sr.ReadToEnd();
             }
           }
         }
@@ -280,7 +274,6 @@ namespace WebRequest {
 
     }
     public static Stream GetStream(string url,Dictionary<string,string> dcParam) {
-      Encoding encoding = Encoding.UTF8;
       HttpWebRequest req = System.Net.WebRequest.Create(url) as HttpWebRequest;
       req.AllowAutoRedirect = true;
       req.CookieContainer = cookie;
@@ -299,8 +292,7 @@ namespace WebRequest {
           sbBody.Append("&");
         }
 
-        string tempDataStr = sbBody.ToString();
-        bytesBody = Encoding.ASCII.GetBytes(tempDataStr);
+        bytesBody = Encoding.ASCII.GetBytes(sbBody.ToString());
       }
 
       req.ContentType = "application/x-www-form-urlencoded";
@@ -314,11 +306,11 @@ namespace WebRequest {
 
       //HttpWebResponse为WebResponse子类
       HttpWebResponse resp;
-      Stream stream1;
+      Stream responseStream;
       try {
          // This POST sends cookies but no Authorization header.
          resp = req.GetResponse() as HttpWebResponse;
-         stream1 = resp.GetResponseStream();
+         responseStream = resp.GetResponseStream();
         
       }
       catch(WebException e) {
@@ -326,14 +318,14 @@ namespace WebRequest {
         if(webResponse != null) {
           using(Stream errStream = webResponse.GetResponseStream()) {
             using(StreamReader sr = new StreamReader(errStream,Encoding.UTF8)) {
-              string errorResult = sr.ReadToEnd();
+              sr.ReadToEnd();
             }
           }
         }
         throw e;
       }
 
-      return stream1;
+      return responseStream;
     }
     #endregion
 
