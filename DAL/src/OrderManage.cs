@@ -22,8 +22,8 @@ namespace DAL
         {
             using (BaseEntities entity = BaseEntities.Create())
             {
-                var p = entity.Projects.ToArray();
-                var nodes = p.Where(node => node.parentid == 0)
+                var projects = entity.Projects.ToArray();
+                var nodes = projects.Where(node => node.parentid == 0)
                     .Select(node => new Node()
                     {
                         id = node.id,
@@ -32,12 +32,12 @@ namespace DAL
                     }).ToArray();
                 foreach (var node in nodes)
                 {
-                    node.subNodes.AddRange(p.Where(pp => pp.parentid == node.id && pp.type == 0)
+                    node.subNodes.AddRange(projects.Where(pp => pp.parentid == node.id && pp.type == 0)
                         .Select(pp => new Node()
                         {
                             id = pp.id,
                             name = pp.name,
-                            subNodes = p.Where(ppp => ppp.parentid == pp.id && ppp.type > 0)
+                            subNodes = projects.Where(ppp => ppp.parentid == pp.id && ppp.type > 0)
                                 .Select<Projects, Node>(ppp => new Project()
                                 {
                                     id = ppp.id,
@@ -50,7 +50,7 @@ namespace DAL
                                     limitOneself = ppp.limitOneself
                                 }).ToList()
                         }));
-                    node.subNodes.AddRange(p.Where(pp => pp.parentid == node.id && pp.type > 0).Select(pp => new Project()
+                    node.subNodes.AddRange(projects.Where(pp => pp.parentid == node.id && pp.type > 0).Select(pp => new Project()
                     {
                         id = pp.id,
                         name = pp.name,
@@ -86,7 +86,7 @@ namespace DAL
         {
             var entity = BaseEntities.Create();
             OrderInfo order;
-            bool flag;
+            bool validateTimesUsed;
             try
             {
                 order = entity.OrderInfo.SingleOrDefault(p => p.id == orderId);
@@ -117,7 +117,7 @@ namespace DAL
                 entity.SaveChanges();
 
                 //马匹\教练锁定投注
-                flag = order.orderStatus == (int)OrderStatus.Pay && entity.Order_Projects
+                validateTimesUsed = order.orderStatus == (int)OrderStatus.Pay && entity.Order_Projects
                     .Count(p => p.orderid == order.id && (p.project_type == (int)ProjectTypes.Horse || p.project_type == (int)ProjectTypes.Coach) && p.online) > 0;
             }
             finally
@@ -127,7 +127,7 @@ namespace DAL
                 // order object.
                 entity.Dispose();
             }
-            if (flag)
+            if (validateTimesUsed)
             {
                 try
                 {
@@ -409,9 +409,9 @@ namespace DAL
                     entity.OrderBalanceDetail.Add(new OrderBalanceDetail
                     {
                         pid = Guid.NewGuid(),
-                        typeId = 0,
+                        typeId = (int)CategoryType.Local,
                         orderId = order.id,
-                        orderType = 0,
+                        orderType = (int)OrderType.Normal,
                         payId = pay.paymentId,
                         income = pay.payAmount,
                         expense = pay.refundAmount,
