@@ -129,9 +129,9 @@ namespace DAL
         {
             get
             {
-                var c = items.Count(p => p.isCheck);
+                var checkedCount = items.Count(p => p.isCheck);
                 // An empty cart reports all checked, since zero checked equals zero items.
-                return (c == items.Count);
+                return (checkedCount == items.Count);
             }
             set
             {
@@ -152,7 +152,7 @@ namespace DAL
             // Edits are refused while an audit is pending. The caller gets false and nothing
             // changes.
             if (isLock) return false;
-            var c = new CartItem
+            var item = new CartItem
             {
                 name = showName,
                 project = new CartProject(this)
@@ -173,7 +173,7 @@ namespace DAL
                 }
             };
 
-            c.PropertyChanged += (sender, e) =>
+            item.PropertyChanged += (sender, e) =>
             {
                 // Totals are refreshed only when an item's income changes. A check change
                 // refreshes only the selection counts.
@@ -184,7 +184,7 @@ namespace DAL
                     onPropertyChanged(new PropertyChangedEventArgs("selectCount"));
                 }
             };
-            items.Add(c);
+            items.Add(item);
             PriceChanged();
             return true;
         }
@@ -250,8 +250,7 @@ namespace DAL
             // 50 and 100. With a zero total project price (or an empty cart) projectIncome can only
             // be 0, and every income is set to 0.
             var discount = totalProjectPrice == 0 ? 0 : projectIncome / totalProjectPrice;
-            decimal sum;
-            sum = 0;
+            decimal sum = 0;
             for (var i = 0; i < items.Count; i++)
             {
                 // Resetting discount to 1 marks the cut as a manual income change rather than a
@@ -287,7 +286,7 @@ namespace DAL
                         id = Guid.NewGuid(),
                         ordercode = OrderManage.GetOrderNumber(),
                         price = this.totalPrice,
-                        orderStatus = 1,
+                        orderStatus = (int)OrderStatus.UnPay,
                         creator = admin.realName,
                         create_by = admin.userId,
                         create_on = DateTime.Now,
@@ -302,7 +301,7 @@ namespace DAL
                     //添加订单项目
                     foreach (var p in items)
                     {
-                        var project = entity.Order_Projects.Add(new Order_Projects()
+                        entity.Order_Projects.Add(new Order_Projects()
                         {
                             pid = Guid.NewGuid(),
                             orderid = order.id,
