@@ -99,11 +99,10 @@ namespace DAL
             {
                 try
                 {
-                    using (var sw = new StreamReader(cachePath, Encoding.UTF8))
+                    using (var reader = new StreamReader(cachePath, Encoding.UTF8))
                     {
-                        var content = DESEncrypt.Decrypt(sw.ReadToEnd());
-                        var tuple = JsonConvert.DeserializeObject<Tuple<string, string>>(content);
-                        return tuple;
+                        var content = DESEncrypt.Decrypt(reader.ReadToEnd());
+                        return JsonConvert.DeserializeObject<Tuple<string, string>>(content);
                     }
                 }
                 catch
