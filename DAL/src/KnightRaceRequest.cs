@@ -294,14 +294,14 @@ namespace DAL
             wc.UploadDataAsync(new System.Uri(url), postBytes);
         }
 
-        private byte[] CreateBytes(string boundary, string fileName, string filePath)
+        private byte[] CreateBytes(string boundary, string fieldName, string filePath)
         {
 
             byte[] prefix = Encoding.ASCII.GetBytes("--" + boundary + "\r\n");
             byte[] suffix = Encoding.ASCII.GetBytes("\r\n--" + boundary + "--\r\n");
             // The full local path is sent as the filename.
-            byte[] r = Encoding.UTF8.GetBytes(string.Format("Content-Disposition: form-data; name=\"{0}\"; filename=\"{1}\"\r\n" +
-                "Content-Type: application/octet-stream\r\n\r\n", fileName, filePath));
+            byte[] header = Encoding.UTF8.GetBytes(string.Format("Content-Disposition: form-data; name=\"{0}\"; filename=\"{1}\"\r\n" +
+                "Content-Type: application/octet-stream\r\n\r\n", fieldName, filePath));
 
             FileStream fs = new FileStream(filePath, FileMode.Open, FileAccess.Read);
             //开始打包
@@ -314,7 +314,7 @@ namespace DAL
 
             List<byte> allBytes = new List<byte>();
             allBytes.AddRange(prefix);
-            allBytes.AddRange(r);
+            allBytes.AddRange(header);
             allBytes.AddRange(file);
             allBytes.AddRange(suffix);
 
