@@ -5,11 +5,11 @@ namespace DAL
 {
     public class EnumMap
     {
-        private Type enumValue;
+        private Type enumType;
         private Dictionary<System.Enum, string> enums = null;
         public EnumMap(Type enumType)
         {
-            enumValue = enumType;
+            this.enumType = enumType;
             // The map is built once; GetDescription falls back to the enum name when no
             // description exists.
             enums = EnumUtil.EnumToDictionary(enumType, e => e.GetDescription());
@@ -29,10 +29,10 @@ namespace DAL
                 {
                     // Turns the boxed enum back into its int value, e.g. a member declared as 3
                     // gives key 3.
-                    int k = (int)Enum.Parse(p.Key.GetType(), p.Key.ToString());
-                    string v = p.Key.GetDescription();
+                    int value = (int)Enum.Parse(p.Key.GetType(), p.Key.ToString());
+                    string description = p.Key.GetDescription();
                     // Add throws if two members share one value, since keys are the int values.
-                    datas.Add(k, v);
+                    datas.Add(value, description);
                 }
                 return datas;
             }

@@ -15,9 +15,9 @@ namespace DAL
             Array enumValues = Enum.GetValues(enumType);
             foreach (Enum enumValue in enumValues)
             {
-                string owner = getText(enumValue);
+                string text = getText(enumValue);
                 // Add throws if two members share one value, since both box to equal keys.
-                enumDictionary.Add(enumValue, owner);
+                enumDictionary.Add(enumValue, text);
             }
             return enumDictionary;
         }
