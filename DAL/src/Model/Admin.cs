@@ -302,8 +302,7 @@ namespace DAL.Model {
                     {"keywords", keyword},
                     {"pageIndex", pageIndex.ToString()},
                 };
-                var listresult = await GetDataAsync<CallMulDataResult<CourseBookItemResult>>("GetCourseBookList", param);
-                return listresult;
+                return await GetDataAsync<CallMulDataResult<CourseBookItemResult>>("GetCourseBookList", param);
             } catch (KnightNotLoginException) {
                 if (unlogin != null) unlogin.Invoke();
                 return null;
@@ -319,8 +318,7 @@ namespace DAL.Model {
                 var param = new Dictionary<string, string> {
                     {"ordercode", ordercode}
                 };
-                var listresult = await GetDataAsync<CallMulDataResult<CourseBookItemResult>>("GetCourseBookList", param);
-                return listresult;
+                return await GetDataAsync<CallMulDataResult<CourseBookItemResult>>("GetCourseBookList", param);
             } catch (KnightNotLoginException) {
                 if (unlogin != null) unlogin.Invoke();
                 return null;
@@ -334,8 +332,7 @@ namespace DAL.Model {
             var param = new Dictionary<string, string> {
                 {"ordercode", ordercode}
             };
-            var listresult = await GetDataAsync<CallMulDataResult<CourseBookItemResult>>("GetCourseBookList", param);
-            return listresult;
+            return await GetDataAsync<CallMulDataResult<CourseBookItemResult>>("GetCourseBookList", param);
         }
         public Task<SimpleResult> CourseComplateAsync(string bookcode) {
             var param = new Dictionary<string, string> {
@@ -567,8 +564,7 @@ namespace DAL.Model {
                     return;
                 }
                 string value = System.Text.Encoding.UTF8.GetString(e.Result);
-                CallResult result = JsonConvert.DeserializeObject<CallResult>(value);
-                complete(result);
+                complete(JsonConvert.DeserializeObject<CallResult>(value));
             });
         }
         #endregion

@@ -293,8 +293,7 @@ namespace DAL.Model
             {
                 // Sum of this row and its subs; a null sub array adds 0, e.g. 100 plus subs 100
                 // and 50 gives 250.
-                var result = amount + (SubUserCourseBookItems?.Sum(c => c.amount) ?? 0);
-                return result;
+                return amount + (SubUserCourseBookItems?.Sum(c => c.amount) ?? 0);
             }
         }
 
@@ -302,8 +301,7 @@ namespace DAL.Model
         {
             get
             {
-                var result = dis_amount + (SubUserCourseBookItems?.Sum(c => c.dis_amount) ?? 0);
-                return result;
+                return dis_amount + (SubUserCourseBookItems?.Sum(c => c.dis_amount) ?? 0);
             }
         }
 
@@ -366,8 +364,7 @@ namespace DAL.Model
         {
             get
             {
-                var result = horseDisAmount + (SubUserCourseBookItems?.Sum(c => c.horseDisAmount) ?? 0);
-                return result;
+                return horseDisAmount + (SubUserCourseBookItems?.Sum(c => c.horseDisAmount) ?? 0);
             }
         }
     }
