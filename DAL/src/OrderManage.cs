@@ -349,12 +349,12 @@ namespace DAL
                 dates.AddRange(entity.OrderInfo.Where(p => (p.orderStatus == (int)OrderStatus.Pay || p.orderStatus == (int)OrderStatus.Refunded) && p.balanceId == null && p.create_on < today).Select(p => p.create_on).ToArray());
                 // Only the calendar date is kept, so several rows from one day give a single
                 // balance.
-                var datesF = dates.Select(p => p.Date).Distinct();
-                if (datesF.Count() > 0)
+                var workDates = dates.Select(p => p.Date).Distinct();
+                if (workDates.Count() > 0)
                 {
                     using (DbContextTransaction trans = entity.Database.BeginTransaction())
                     {
-                        foreach (var date in datesF)
+                        foreach (var date in workDates)
                         {
                             DialyBalance(entity, date, null, null, null);
                         }
@@ -370,23 +370,22 @@ namespace DAL
         /// </summary>
         static Guid DialyBalance(BaseEntities entity, DateTime date, DateTime? workStartTime, DateTime? workEndTime, Admin admin)
         {
-            var today = date;
-            var tommorrow = today.AddDays(1);
+            var tommorrow = date.AddDays(1);
             // Only rows with no balanceId are taken, so running this twice for the same date does
             // not count anything twice.
-            var details = entity.OrderBalanceDetail.Where(p => p.create_on >= today && p.create_on < tommorrow && p.balanceId == null).ToArray();
-            var orders = entity.OrderInfo.Where(p => (p.orderStatus == (int)OrderStatus.Pay || p.orderStatus == (int)OrderStatus.Refunded) && p.create_on >= today && p.create_on < tommorrow && p.balanceId == null).ToArray();
+            var details = entity.OrderBalanceDetail.Where(p => p.create_on >= date && p.create_on < tommorrow && p.balanceId == null).ToArray();
+            var orders = entity.OrderInfo.Where(p => (p.orderStatus == (int)OrderStatus.Pay || p.orderStatus == (int)OrderStatus.Refunded) && p.create_on >= date && p.create_on < tommorrow && p.balanceId == null).ToArray();
 
             var balanceId = Guid.NewGuid();
             var balance = entity.OrderBalance.Add(new OrderBalance
             {
                 id = balanceId,
-                workDate = today,
+                workDate = date,
                 workStartTime = workStartTime,
                 workEndTime = workEndTime,
                 createTime = DateTime.Now,
                 orderNumber = orders.Count() + details.GroupBy(p => new { p.orderId, p.typeId }).Count(),
-                printNumber = entity.PrintNumber.Count(p => p.date == today),
+                printNumber = entity.PrintNumber.Count(p => p.date == date),
                 userId = admin == null ? 0 : admin.userId,
                 userName = admin == null ? "" : admin.realName,
                 totalIncome = decimal.Zero,
