@@ -107,8 +107,8 @@ namespace DAL
 
                 var realAmount = order.real_amount + payAmount;
                 // The status is set from the running total. Paying 60 and then 40 on a 100 order gives
-                // InPayment after the first call and Completed after the second. Overpaying also
-                // counts as Completed.
+                // PartPay after the first call and Pay after the second. Overpaying also
+                // counts as Pay.
                 order.orderStatus = (int)(realAmount >= order.pay_amount ? OrderStatus.Pay : OrderStatus.PartPay);
                 order.real_amount = realAmount;
                 // Clearing synch marks the order as changed since the last upload, so UpdateOrder
@@ -196,7 +196,7 @@ namespace DAL
                     // drops by exactly what this payment added.
                     order.real_amount -= pay.payAmount;
                     // The status is moved back only once every payment on the order is refunded. A
-                    // partial refund leaves InPayment or Completed as it was.
+                    // partial refund leaves PartPay or Pay as it was.
                     if (pays.Count(p => p.paymentStatus == (int)PayStatus.Refunded) == pays.Length)
                     {
                         if (order.orderStatus == (int)OrderStatus.PartPay)
@@ -216,7 +216,7 @@ namespace DAL
                 entity.Dispose();
             }
 
-            // Only an order that reaches Canceled is pushed to the server here. UnPayment orders
+            // Only an order that reaches Refunded is pushed to the server here. UnPay orders
             // are not among the statuses that UpdateOrder sends.
             if (order.orderStatus == (int)OrderStatus.Refunded)
             {
@@ -262,7 +262,7 @@ namespace DAL
                 {
                     balanced = false;
                     var tommorrow = today.AddDays(1);
-                    // Before balancing, totals are built live: Completed and Canceled orders
+                    // Before balancing, totals are built live: Pay and Refunded orders
                     // created today, plus detail rows not yet attached to a balance.
                     var orderIds = entity.OrderInfo.Where(p => (p.orderStatus == (int)OrderStatus.Pay || p.orderStatus == (int)OrderStatus.Refunded) && p.create_on >= today && p.create_on < tommorrow).Select(p => p.id).ToArray();
                     var details = entity.OrderBalanceDetail.Where(p => p.create_on >= today && p.create_on < tommorrow && p.balanceId == null).ToArray();
@@ -457,7 +457,7 @@ namespace DAL
             {
                 totalCount = entity.OrderInfo.Count(p => p.orderStatus > (int)OrderStatus.UnPay);
                 // Pages start at 1. pageIndex 2 with pageSize 20 skips the 20 newest orders.
-                // Orders at UnPayment or below are left out, so they also do not count toward
+                // Orders at UnPay or below are left out, so they also do not count toward
                 // totalCount.
                 var orders = entity.OrderInfo.Where(p => p.orderStatus > (int)OrderStatus.UnPay).OrderByDescending(p => p.create_on).Skip((pageIndex - 1) * pageSize).Take(pageSize)
                     .GroupJoin(entity.Order_Projects, o => o.id, p => p.orderid, (o, projects) => new { order = o, projects = projects }).ToArray();
@@ -738,7 +738,7 @@ namespace DAL
                     foreach (var orderPay in orderPays)
                     {
                         // Only member payments more than 15 minutes old, on orders still
-                        // InPayment, are refunded. A payment made at 10:00 qualifies from just
+                        // PartPay, are refunded. A payment made at 10:00 qualifies from just
                         // after 10:15.
                         if (orderPay.pay.paymentTime.AddMinutes(15) < DateTime.Now)
                         {
