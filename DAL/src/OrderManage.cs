@@ -32,7 +32,7 @@ namespace DAL
                     }).ToArray();
                 foreach (var node in nodes)
                 {
-                    node.subNodes.AddRange(projects.Where(pp => pp.parentid == node.id && pp.type == 0)
+                    node.subNodes.AddRange(projects.Where(pp => pp.parentid == node.id && pp.type == (int)ProjectTypes.Node)
                         .Select(pp => new Node()
                         {
                             id = pp.id,
