@@ -22,8 +22,8 @@ namespace DAL
         {
             using (BaseEntities entity = BaseEntities.Create())
             {
-                var p = entity.Projects.ToArray();
-                var nodes = p.Where(node => node.parentid == 0)
+                var projects = entity.Projects.ToArray();
+                var nodes = projects.Where(node => node.parentid == 0)
                     .Select(node => new Node()
                     {
                         id = node.id,
@@ -32,12 +32,12 @@ namespace DAL
                     }).ToArray();
                 foreach (var node in nodes)
                 {
-                    node.subNodes.AddRange(p.Where(pp => pp.parentid == node.id && pp.type == 0)
+                    node.subNodes.AddRange(projects.Where(pp => pp.parentid == node.id && pp.type == (int)ProjectTypes.Node)
                         .Select(pp => new Node()
                         {
                             id = pp.id,
                             name = pp.name,
-                            subNodes = p.Where(ppp => ppp.parentid == pp.id && ppp.type > 0)
+                            subNodes = projects.Where(ppp => ppp.parentid == pp.id && ppp.type > 0)
                                 .Select<Projects, Node>(ppp => new Project()
                                 {
                                     id = ppp.id,
@@ -50,7 +50,7 @@ namespace DAL
                                     limitOneself = ppp.limitOneself
                                 }).ToList()
                         }));
-                    node.subNodes.AddRange(p.Where(pp => pp.parentid == node.id && pp.type > 0).Select(pp => new Project()
+                    node.subNodes.AddRange(projects.Where(pp => pp.parentid == node.id && pp.type > 0).Select(pp => new Project()
                     {
                         id = pp.id,
                         name = pp.name,
@@ -86,7 +86,7 @@ namespace DAL
         {
             var entity = BaseEntities.Create();
             OrderInfo order;
-            bool flag;
+            bool validateTimesUsed;
             try
             {
                 order = entity.OrderInfo.SingleOrDefault(p => p.id == orderId);
@@ -107,8 +107,8 @@ namespace DAL
 
                 var realAmount = order.real_amount + payAmount;
                 // The status is set from the running total. Paying 60 and then 40 on a 100 order gives
-                // InPayment after the first call and Completed after the second. Overpaying also
-                // counts as Completed.
+                // PartPay after the first call and Pay after the second. Overpaying also
+                // counts as Pay.
                 order.orderStatus = (int)(realAmount >= order.pay_amount ? OrderStatus.Pay : OrderStatus.PartPay);
                 order.real_amount = realAmount;
                 // Clearing synch marks the order as changed since the last upload, so UpdateOrder
@@ -117,7 +117,7 @@ namespace DAL
                 entity.SaveChanges();
 
                 //马匹\教练锁定投注
-                flag = order.orderStatus == (int)OrderStatus.Pay && entity.Order_Projects
+                validateTimesUsed = order.orderStatus == (int)OrderStatus.Pay && entity.Order_Projects
                     .Count(p => p.orderid == order.id && (p.project_type == (int)ProjectTypes.Horse || p.project_type == (int)ProjectTypes.Coach) && p.online) > 0;
             }
             finally
@@ -127,7 +127,7 @@ namespace DAL
                 // order object.
                 entity.Dispose();
             }
-            if (flag)
+            if (validateTimesUsed)
             {
                 try
                 {
@@ -196,7 +196,7 @@ namespace DAL
                     // drops by exactly what this payment added.
                     order.real_amount -= pay.payAmount;
                     // The status is moved back only once every payment on the order is refunded. A
-                    // partial refund leaves InPayment or Completed as it was.
+                    // partial refund leaves PartPay or Pay as it was.
                     if (pays.Count(p => p.paymentStatus == (int)PayStatus.Refunded) == pays.Length)
                     {
                         if (order.orderStatus == (int)OrderStatus.PartPay)
@@ -216,7 +216,7 @@ namespace DAL
                 entity.Dispose();
             }
 
-            // Only an order that reaches Canceled is pushed to the server here. UnPayment orders
+            // Only an order that reaches Refunded is pushed to the server here. UnPay orders
             // are not among the statuses that UpdateOrder sends.
             if (order.orderStatus == (int)OrderStatus.Refunded)
             {
@@ -262,7 +262,7 @@ namespace DAL
                 {
                     balanced = false;
                     var tommorrow = today.AddDays(1);
-                    // Before balancing, totals are built live: Completed and Canceled orders
+                    // Before balancing, totals are built live: Pay and Refunded orders
                     // created today, plus detail rows not yet attached to a balance.
                     var orderIds = entity.OrderInfo.Where(p => (p.orderStatus == (int)OrderStatus.Pay || p.orderStatus == (int)OrderStatus.Refunded) && p.create_on >= today && p.create_on < tommorrow).Select(p => p.id).ToArray();
                     var details = entity.OrderBalanceDetail.Where(p => p.create_on >= today && p.create_on < tommorrow && p.balanceId == null).ToArray();
@@ -349,12 +349,12 @@ namespace DAL
                 dates.AddRange(entity.OrderInfo.Where(p => (p.orderStatus == (int)OrderStatus.Pay || p.orderStatus == (int)OrderStatus.Refunded) && p.balanceId == null && p.create_on < today).Select(p => p.create_on).ToArray());
                 // Only the calendar date is kept, so several rows from one day give a single
                 // balance.
-                var datesF = dates.Select(p => p.Date).Distinct();
-                if (datesF.Count() > 0)
+                var workDates = dates.Select(p => p.Date).Distinct();
+                if (workDates.Count() > 0)
                 {
                     using (DbContextTransaction trans = entity.Database.BeginTransaction())
                     {
-                        foreach (var date in datesF)
+                        foreach (var date in workDates)
                         {
                             DialyBalance(entity, date, null, null, null);
                         }
@@ -370,23 +370,22 @@ namespace DAL
         /// </summary>
         static Guid DialyBalance(BaseEntities entity, DateTime date, DateTime? workStartTime, DateTime? workEndTime, Admin admin)
         {
-            var today = date;
-            var tommorrow = today.AddDays(1);
+            var tommorrow = date.AddDays(1);
             // Only rows with no balanceId are taken, so running this twice for the same date does
             // not count anything twice.
-            var details = entity.OrderBalanceDetail.Where(p => p.create_on >= today && p.create_on < tommorrow && p.balanceId == null).ToArray();
-            var orders = entity.OrderInfo.Where(p => (p.orderStatus == (int)OrderStatus.Pay || p.orderStatus == (int)OrderStatus.Refunded) && p.create_on >= today && p.create_on < tommorrow && p.balanceId == null).ToArray();
+            var details = entity.OrderBalanceDetail.Where(p => p.create_on >= date && p.create_on < tommorrow && p.balanceId == null).ToArray();
+            var orders = entity.OrderInfo.Where(p => (p.orderStatus == (int)OrderStatus.Pay || p.orderStatus == (int)OrderStatus.Refunded) && p.create_on >= date && p.create_on < tommorrow && p.balanceId == null).ToArray();
 
             var balanceId = Guid.NewGuid();
             var balance = entity.OrderBalance.Add(new OrderBalance
             {
                 id = balanceId,
-                workDate = today,
+                workDate = date,
                 workStartTime = workStartTime,
                 workEndTime = workEndTime,
                 createTime = DateTime.Now,
                 orderNumber = orders.Count() + details.GroupBy(p => new { p.orderId, p.typeId }).Count(),
-                printNumber = entity.PrintNumber.Count(p => p.date == today),
+                printNumber = entity.PrintNumber.Count(p => p.date == date),
                 userId = admin == null ? 0 : admin.userId,
                 userName = admin == null ? "" : admin.realName,
                 totalIncome = decimal.Zero,
@@ -409,9 +408,9 @@ namespace DAL
                     entity.OrderBalanceDetail.Add(new OrderBalanceDetail
                     {
                         pid = Guid.NewGuid(),
-                        typeId = 0,
+                        typeId = (int)CategoryType.Local,
                         orderId = order.id,
-                        orderType = 0,
+                        orderType = (int)OrderType.Normal,
                         payId = pay.paymentId,
                         income = pay.payAmount,
                         expense = pay.refundAmount,
@@ -458,7 +457,7 @@ namespace DAL
             {
                 totalCount = entity.OrderInfo.Count(p => p.orderStatus > (int)OrderStatus.UnPay);
                 // Pages start at 1. pageIndex 2 with pageSize 20 skips the 20 newest orders.
-                // Orders at UnPayment or below are left out, so they also do not count toward
+                // Orders at UnPay or below are left out, so they also do not count toward
                 // totalCount.
                 var orders = entity.OrderInfo.Where(p => p.orderStatus > (int)OrderStatus.UnPay).OrderByDescending(p => p.create_on).Skip((pageIndex - 1) * pageSize).Take(pageSize)
                     .GroupJoin(entity.Order_Projects, o => o.id, p => p.orderid, (o, projects) => new { order = o, projects = projects }).ToArray();
@@ -739,7 +738,7 @@ namespace DAL
                     foreach (var orderPay in orderPays)
                     {
                         // Only member payments more than 15 minutes old, on orders still
-                        // InPayment, are refunded. A payment made at 10:00 qualifies from just
+                        // PartPay, are refunded. A payment made at 10:00 qualifies from just
                         // after 10:15.
                         if (orderPay.pay.paymentTime.AddMinutes(15) < DateTime.Now)
                         {
