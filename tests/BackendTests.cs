@@ -53,7 +53,7 @@ namespace Enterprise.Tests
             StartData();
             Assert.Equal("骑士马术俱乐部", RaceInfoManage.GetRaceInfo().name);
             Assert.Equal(new[] { "美团", "口碑" }, RaceInfoManage.GetOtherTypes().Select(p => p.name));
-            Assert.Equal(new[] { "体验骑乘", "马场门票" }, OrderManage.GetAllNotes().Single().subNodes.Select(n => n.name));
+            Assert.Equal(new[] { "体验骑乘", "马场门票" }, OrderManage.GetAllNodes().Single().subNodes.Select(n => n.name));
             Assert.Equal(3, ConfigManage.GetConfig().projectVersion);
             Assert.Empty(KnightRequest.GetData<ProjectDatasResult>("DownloadProjectDatas2", new Dictionary<string, string> { { "version", "3" } }).datas);
         }

@@ -12,7 +12,7 @@ namespace Enterprise.Tests
         {
             Shop.Open();
 
-            var root = Assert.Single(OrderManage.GetAllNotes());
+            var root = Assert.Single(OrderManage.GetAllNodes());
             Assert.Equal("骑马", root.name);
             var folder = root.subNodes.Single(n => !(n is Project));
             Assert.Equal("马术课", folder.name);

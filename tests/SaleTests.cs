@@ -11,7 +11,7 @@ namespace Enterprise.Tests
 {
     /// <summary>
     /// What the start and the login leave in the local database, and a cart filled the way
-    /// AddOrderPage.Buy fills it from GetAllNotes.
+    /// AddOrderPage.Buy fills it from GetAllNodes.
     /// </summary>
     static class Shop
     {
@@ -33,7 +33,7 @@ namespace Enterprise.Tests
 
         public static Project[] Leaves()
         {
-            return OrderManage.GetAllNotes().SelectMany(n => n.subNodes).SelectMany(n => n is Project ? new List<Node> { n } : n.subNodes).Cast<Project>().ToArray();
+            return OrderManage.GetAllNodes().SelectMany(n => n.subNodes).SelectMany(n => n is Project ? new List<Node> { n } : n.subNodes).Cast<Project>().ToArray();
         }
 
         public static ShoppingCart Cart(params int[] ids)

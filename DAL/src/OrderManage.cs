@@ -18,7 +18,7 @@ namespace DAL
         /// them, then queue items that sit directly under a root. Items more than two levels down
         /// are not included.
         /// </summary>
-        public static Node[] GetAllNotes()
+        public static Node[] GetAllNodes()
         {
             using (BaseEntities entity = BaseEntities.Create())
             {

@@ -59,7 +59,7 @@ namespace SoltaTix.Pages {
             ProjectButtonStyle = this.FindResource("ProjectButtonStyle") as Style;
             NodeButtonStyle = this.FindResource("NodeButtonStyle") as Style;
 
-            foreach (var p in DAL.OrderManage.GetAllNotes().Select(p => {
+            foreach (var p in DAL.OrderManage.GetAllNodes().Select(p => {
                 return new CategoryItem {
                     id = p.id,
                     name = p.name,
