@@ -30,9 +30,8 @@ namespace SoltaTix
 			try
 			{
 				Admin admin = await Admin.LoginAsync(this.txtUsername.Text, this.txtPassword.Password);
-				Admin admin2 = admin;
-				UserManage.InsertOrUpdate(admin2.userId, admin2.userName, admin2.realName, this.txtPassword.Password, admin2.maxDiscount, admin2.token);
-				App.admin = admin2;
+				UserManage.InsertOrUpdate(admin.userId, admin.userName, admin.realName, this.txtPassword.Password, admin.maxDiscount, admin.token);
+				App.admin = admin;
 			}
 			catch (System.Net.WebException ex)
 			{
@@ -46,16 +45,16 @@ namespace SoltaTix
                     MessageBox.Show("无网络情况下密码错误，请输入正确密码重试！", "登录失败", MessageBoxButton.OK, MessageBoxImage.Hand); 
                 }
 			}
-			catch (KnightException ex2)
+			catch (KnightException ex)
 			{
-				LogManager.GetCurrentClassLogger().Error(ex2, "登录失败");
-				MessageBox.Show(ex2.Message, "登录失败", MessageBoxButton.OK, MessageBoxImage.Hand);
+				LogManager.GetCurrentClassLogger().Error(ex, "登录失败");
+				MessageBox.Show(ex.Message, "登录失败", MessageBoxButton.OK, MessageBoxImage.Hand);
 			}
-			catch (Exception ex3)
+			catch (Exception ex)
 			{
 				// Any other failure also gives the button back, since Enter logs in only while it is enabled.
-				LogManager.GetCurrentClassLogger().Error(ex3, "登录失败");
-				MessageBox.Show(ex3.Message, "登录失败", MessageBoxButton.OK, MessageBoxImage.Hand);
+				LogManager.GetCurrentClassLogger().Error(ex, "登录失败");
+				MessageBox.Show(ex.Message, "登录失败", MessageBoxButton.OK, MessageBoxImage.Hand);
 			}
 			this.button.Content = "登录";
 			this.button.IsEnabled = true;
