@@ -36,10 +36,10 @@ namespace SoltaTix.Dialog
             switch (btn.Tag.ToString())
             {
                 case "Number":
-                    string num = btn.Content.ToString();
-                    if (!number.Contains(num))
+                    string digit = btn.Content.ToString();
+                    if (!number.Contains(digit))
                         return;
-                    txtValue.Text += num;
+                    txtValue.Text += digit;
                     break;
                 case "Delete":
                     if (txtValue.Text.Length == 0)
@@ -58,17 +58,17 @@ namespace SoltaTix.Dialog
                         return;
                     try
                     {
-                        var flag = addRaceUser();
+                        var result = addRaceUser();
                         // status above zero means enrolled; otherwise the server's message is
                         // shown and the dialog stays open.
-                        if (flag.status > 0)
+                        if (result.status > 0)
                         {
                             showMessage("提示", "添加成功！");
                             DialogResult = true;
                         }
                         else
                         {
-                            showMessage("提示", flag.message);
+                            showMessage("提示", result.message);
                         }
                     }
                     catch (Exception ex)

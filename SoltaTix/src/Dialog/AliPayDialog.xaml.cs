@@ -60,10 +60,10 @@ namespace SoltaTix.Dialog
             switch (btn.Tag.ToString())
             {
                 case "Number":
-                    string num = btn.Content.ToString();
-                    if (!number.Contains(num))
+                    string digit = btn.Content.ToString();
+                    if (!number.Contains(digit))
                         return;
-                    txtValue.Text += num;
+                    txtValue.Text += digit;
                     break;
                 case "Delete":
                     if (txtValue.Text.Length == 0)

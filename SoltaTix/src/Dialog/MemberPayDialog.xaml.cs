@@ -69,14 +69,14 @@ namespace SoltaTix.Dialog
         {
             Button button = sender as Button;
 
-            string num;
+            string digit;
             switch (button.Tag.ToString())
             {
                 case "Number":
-                    num = button.Content.ToString();
-                    if (!number.Contains(num))
+                    digit = button.Content.ToString();
+                    if (!number.Contains(digit))
                         return;
-                    txtValue.Text += num;
+                    txtValue.Text += digit;
                     break;
                 case "Delete":
                     if (txtValue.Text.Length == 0)
