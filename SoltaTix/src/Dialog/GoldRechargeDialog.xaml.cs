@@ -107,10 +107,10 @@ namespace SoltaTix.Dialog
             // result.
             this.Opacity = 0;
             CashPayDialog dialog = new CashPayDialog(result.amount);
-            var b = dialog.ShowDialog();
+            var confirmed = dialog.ShowDialog();
             this.Opacity = 1;
             // Only true proceeds; false or null leaves the order created but unpaid.
-            if (b == true)
+            if (confirmed == true)
             {
                 try
                 {
@@ -137,15 +137,15 @@ namespace SoltaTix.Dialog
 
             this.Opacity = 0;
             WeixinDialog dialog = new WeixinDialog();
-            var b = dialog.ShowDialog();
+            var confirmed = dialog.ShowDialog();
             this.Opacity = 1;
-            if (b == true)
+            if (confirmed == true)
             {
                 try
                 {
                     // Same steps as the cash path, but the charge goes through with the value read
                     // by WeixinDialog and the order code.
-                    AlipayResult data = App.admin.PayOrder_Tenpay(result.ordercode, dialog.Value, result.amount);
+                    App.admin.PayOrder_Tenpay(result.ordercode, dialog.Value, result.amount);
                     OrderManage.CreateBalanceLog(App.admin, result.orderid.Int2Guid(), OnlineOperates.Recharge, CategoryType.Online,
                         OrderType.RaceBalanceRecharge, PayID.Tenpay, result.amount, 0, 0, 0, DateTime.Now, false);
 
@@ -166,13 +166,13 @@ namespace SoltaTix.Dialog
 
             this.Opacity = 0;
             AliPayDialog dialog = new AliPayDialog();
-            var b = dialog.ShowDialog();
+            var confirmed = dialog.ShowDialog();
             this.Opacity = 1;
-            if (b == true)
+            if (confirmed == true)
             {
                 try
                 {
-                    AlipayResult data = App.admin.PayOrder_Alipay(result.ordercode, dialog.Value, result.amount);
+                    App.admin.PayOrder_Alipay(result.ordercode, dialog.Value, result.amount);
                     OrderManage.CreateBalanceLog(App.admin, result.orderid.Int2Guid(), OnlineOperates.Recharge, CategoryType.Online,
                         OrderType.RaceBalanceRecharge, PayID.Alipay, result.amount, 0, 0, 0, DateTime.Now, false);
 

@@ -70,8 +70,8 @@ namespace SoltaTix.Dialog
                 {
                     // Only a confirmed recharge triggers a balance refresh. Any lookup failure is
                     // swallowed, so the old balance stays on screen.
-                    var b = await App.admin.GetRacebalance(userId);
-                    tbBalance.Text = b.data.ToString("N2");
+                    var balance = await App.admin.GetRacebalance(userId);
+                    tbBalance.Text = balance.data.ToString("N2");
                 }
                 catch { }
             }

@@ -57,8 +57,8 @@ namespace SoltaTix.Dialog
             if (recharged == true)
             {
                 try {
-                    var b = await App.admin.GetRacebalance(userId);
-                    tbBalance.Text = b.data.ToString("N2");
+                    var balance = await App.admin.GetRacebalance(userId);
+                    tbBalance.Text = balance.data.ToString("N2");
                 }
                 catch { }
             }

@@ -26,7 +26,7 @@ namespace SoltaTix.Dialog
             this.userId = member.userid;
             this.tbMobile.Text = member.mobile;
             this.tbBalance.Text = member.memberBalance.ToString("N2");
-            this.tbPayment.Text = string.Format("{0:N2}元", balance); ;
+            this.tbPayment.Text = string.Format("{0:N2}元", balance);
             this.tbRemainPay.Text = remain.ToString("N2");
             this.callback = callback;
             Closing += PaySuccessedDialog2_Closing;
@@ -77,16 +77,16 @@ namespace SoltaTix.Dialog
             // returns.
             this.Opacity = 0;
             GoldRechargeDialog gr = new GoldRechargeDialog(userId);
-            var result = gr.ShowDialog();
+            var recharged = gr.ShowDialog();
             this.Opacity = 1;
-            if (result == true)
+            if (recharged == true)
             {
                 try
                 {
                     // After a successful top-up the balance is fetched again; if the request
                     // fails, the old balance text stays.
-                    var result2 = await App.admin.GetRacebalance(userId);
-                    this.tbBalance.Text = result2.data.ToString("N2");
+                    var balance = await App.admin.GetRacebalance(userId);
+                    this.tbBalance.Text = balance.data.ToString("N2");
                 }
                 catch { }
 
