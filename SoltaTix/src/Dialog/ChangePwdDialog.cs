@@ -14,7 +14,7 @@ namespace SoltaTix.Dialog
 
         private void Cancel_Click(object sender, RoutedEventArgs e)
         {
-            DialogResult = new bool?(false);
+            DialogResult = false;
         }
 
         private async void Confirm_Click(object sender, RoutedEventArgs e)
@@ -55,7 +55,7 @@ namespace SoltaTix.Dialog
                 MessageBox.Show(ex.Message, "修改密码失败", MessageBoxButton.OK, MessageBoxImage.Hand);
                 return;
             }
-            DialogResult = new bool?(true);
+            DialogResult = true;
         }
 
         public static bool? Show()

@@ -39,7 +39,7 @@ namespace SoltaTix.Dialog
 
         private void Cancel_Click(object sender, RoutedEventArgs e)
         {
-            DialogResult = new bool?(false);
+            DialogResult = false;
         }
 
         private async void Button_Click(object sender, RoutedEventArgs e)

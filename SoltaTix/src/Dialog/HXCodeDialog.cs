@@ -59,12 +59,12 @@ namespace SoltaTix.Dialog
                 MessageBox.Show(ex.Message, "错误", MessageBoxButton.OK, MessageBoxImage.Hand);
             }
             // Reached only after the lookup threw; the dialog still closes with true.
-            DialogResult = new bool?(true);
+            DialogResult = true;
         }
 
         private void Cancel_Click(object sender, RoutedEventArgs e)
         {
-            DialogResult = new bool?(false);
+            DialogResult = false;
         }
 
         private void Grid_MouseMove(object sender, MouseEventArgs e)
@@ -99,7 +99,7 @@ namespace SoltaTix.Dialog
                         txtValue.Text = txtValue.Text.Substring(0, txtValue.Text.Length - 1);
                     break;
                 case "Cancel":
-                    DialogResult = new bool?(false);
+                    DialogResult = false;
                     break;
                 case "Confirm":
                     Confirm_Click(null, null);

@@ -28,7 +28,7 @@ namespace SoltaTix.Dialog
 
         private void Cancel_Click(object sender, RoutedEventArgs e)
         {
-            DialogResult = new bool?(false);
+            DialogResult = false;
         }
 
         private void Grid_MouseMove(object sender, MouseEventArgs e)

@@ -23,7 +23,7 @@ namespace SoltaTix.Dialog
 
         private void Cancel_Click(object sender, RoutedEventArgs e)
         {
-            DialogResult = new bool?(false);
+            DialogResult = false;
         }
 
         private void txtValue_KeyDown(object sender, KeyEventArgs e)
@@ -49,7 +49,7 @@ namespace SoltaTix.Dialog
                         txtValue.Text = txtValue.Text.Substring(0, txtValue.Text.Length - 1);
                     break;
                 case "Cancel":
-                    DialogResult = new bool?(false);
+                    DialogResult = false;
                     break;
                 case "Confirm":
                     // An empty value does nothing and the dialog stays open.
@@ -63,10 +63,10 @@ namespace SoltaTix.Dialog
                     catch (Exception ex)
                     {
                         showMessage("错误", ex.Message);
-                        DialogResult = new bool?(false);
+                        DialogResult = false;
                         return;
                     }
-                    DialogResult = new bool?(true);
+                    DialogResult = true;
                     break;
             }
         }
