@@ -161,9 +161,9 @@ namespace SoltaTix.Dialog
                             isCash = true;
                             continue;
                         }
-                        else if (pay.payId == (PayID)10000)
+                        else if (pay.payId == PayID.Other)
                         {
-                            OrderManage.Refund(orderDetail.orderId, (PayID)10000, App.admin);
+                            OrderManage.Refund(orderDetail.orderId, PayID.Other, App.admin);
                             exceptionPays.Add(pay.payId, true);
                             ++count;
                             continue;
