@@ -145,8 +145,8 @@ namespace SoltaTix.Dialog
             // prompt does nothing.
             if (_courseBookItemData.status == 1 || _courseBookItemData.status == 2)
             {
-                var res2 = MessageConfirmDialog.ShowDialog(this, "作废提示", "确定作废该课程？");
-                if (res2 == true)
+                var confirmed = MessageConfirmDialog.ShowDialog(this, "作废提示", "确定作废该课程？");
+                if (confirmed == true)
                 {
                     var loadingDialog = LoadingDialog.ShowLoading(this);
                     SimpleResult res;

@@ -66,8 +66,8 @@ namespace SoltaTix.Dialog
             // Index 0 is always the placeholder. Hidden still takes layout space, so the first
             // cell sits under the "+" button that overlays it. Real photos start at index 1.
             datas.Add(new Photo(null));
-            foreach (var m in fileNames)
-                datas.Add(new Photo(m));
+            foreach (var fileName in fileNames)
+                datas.Add(new Photo(fileName));
             items.ItemsSource = datas;
         }
         private void Grid_MouseMove(object sender, MouseEventArgs e)
@@ -104,13 +104,13 @@ namespace SoltaTix.Dialog
             ofd.Multiselect = true;
             if (ofd.ShowDialog() == System.Windows.Forms.DialogResult.OK)
             {
-                foreach (string m in ofd.FileNames)
+                foreach (string fileName in ofd.FileNames)
                 {
                     // Already listed paths are skipped. The placeholder's null name never matches
                     // a picked file.
-                    if (datas.Select(p => p.fileName).Contains(m))
+                    if (datas.Select(p => p.fileName).Contains(fileName))
                         continue;
-                    datas.Add(new Photo(m));
+                    datas.Add(new Photo(fileName));
                 }
             }
         }
