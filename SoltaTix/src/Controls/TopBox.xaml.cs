@@ -82,27 +82,27 @@ namespace SoltaTix.Controls
         {
             // Wired to Click, not Checked, so every click reopens the menu whatever the checkbox
             // state. StaysOpen="False" closes it on an outside click.
-            popTest.IsOpen = true;
+            popMenu.IsOpen = true;
         }
 
         private void btnChangePwd_Click(object sender, RoutedEventArgs e)
         {
             // The popup is closed before the event is raised, so a dialog opened by the handler is
             // not covered by the menu.
-            popTest.IsOpen = false;
+            popMenu.IsOpen = false;
             // Subscribers get null as EventArgs, not EventArgs.Empty.
             if (ChangePwdClick != null) ChangePwdClick(this, null);
         }
 
         private void btnLoginOut_Click(object sender, RoutedEventArgs e)
         {
-            popTest.IsOpen = false;
+            popMenu.IsOpen = false;
             if (LoginOutClick != null) LoginOutClick(this, null);
         }
 
         private void btnChoosePrinter_Click(object sender, RoutedEventArgs e)
         {
-            popTest.IsOpen = false;
+            popMenu.IsOpen = false;
             if (ChoosePrinterClick != null) ChoosePrinterClick(this, null);
         }
 
