@@ -198,9 +198,8 @@ namespace SoltaTix.Apis
 
                 printer.DrawLine("*  *  *  *  *  *  *  *  *  *");
 
-                foreach (var oc in dpjInfos.courses)
+                foreach (var c in dpjInfos.courses)
                 {
-                    var c = (ICourseTimeInfo)oc;
                     // Course detail values start at x = 44. Prices sit 100 further right and the
                     // coach and horse amounts 90 further right, so they line up under each other.
                     var x = 44;
@@ -464,8 +463,7 @@ namespace SoltaTix.Apis
                 if (d is DrawImageInfo)
                 {
                     var di = d as DrawImageInfo;
-                    var di2 = di.image;
-                    drawingContext.DrawImage(di2, new Rect(new Point(di.xPos, yPos), di.size));
+                    drawingContext.DrawImage(di.image, new Rect(new Point(di.xPos, yPos), di.size));
                     maxHeight = di.size.Height > maxHeight ? di.size.Height : maxHeight;
                     continue;
                 }
@@ -489,8 +487,7 @@ namespace SoltaTix.Apis
         /// </summary>
         public void DrawImage(DrawImageInfo drawImage)
         {
-            var i = drawImage.image;
-            drawingContext.DrawImage(i, new System.Windows.Rect(new Point(drawImage.xPos, yPos), drawImage.size));
+            drawingContext.DrawImage(drawImage.image, new System.Windows.Rect(new Point(drawImage.xPos, yPos), drawImage.size));
 
             yPos = yPos + (int)drawImage.size.Height;
 
