@@ -73,8 +73,8 @@ namespace SoltaTix.Apis
             // read again from configuration, so the dialog is expected to save the choice there.
             if (string.IsNullOrEmpty(printName))
             {
-                ChoosePrinterDialog d = new ChoosePrinterDialog();
-                if (d.ShowDialog() == true)
+                ChoosePrinterDialog dialog = new ChoosePrinterDialog();
+                if (dialog.ShowDialog() == true)
                 {
                     printName = ConfigManage.GetPrintName();
                 }

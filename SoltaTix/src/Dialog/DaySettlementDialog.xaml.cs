@@ -78,9 +78,9 @@ namespace SoltaTix.Dialog
         {
             // Descriptions become dictionary keys, so each must be distinct; Add throws on a
             // repeat and nothing prints.
-            var d = new Dictionary<string, int>();
+            var orders = new Dictionary<string, int>();
             foreach (var p in data.orders)
-                d.Add(p.Item1.GetDescription(true), p.Item2);
+                orders.Add(p.Item1.GetDescription(true), p.Item2);
 
             // Each pair is (income, expense); the single total passed is net, income minus
             // expense.
@@ -88,7 +88,7 @@ namespace SoltaTix.Dialog
                 KnightRaceRequest.raceInfo.name,
                 data.workDate, data.workStartTime, data.workEndTime,
                 data.createTime, data.userName,
-                d,
+                orders,
                 new Tuple<decimal, decimal>(data.cashIncome, data.cashExpense),
                 new Tuple<decimal, decimal>(data.onlineIncome, data.onlineExpense),
                 new Tuple<decimal, decimal>(data.memberIncome, data.memberExpense),
