@@ -32,7 +32,7 @@ namespace SoltaTix.Dialog
             // recharge would use 0.
             if (member == null)
             {
-                panel1.Visibility = panel2.Visibility = Visibility.Collapsed;
+                panelMobile.Visibility = panelBalance.Visibility = Visibility.Collapsed;
             }
             else
             {

@@ -26,7 +26,7 @@ namespace SoltaTix.Dialog
 
         /// <summary>
         /// Row 0 is the booking itself, followed by any sub-bookings. All rows start selected to
-        /// match 全部退款 being checked. The slot list (ct2) appears only for continuity courses.
+        /// match 全部退款 being checked. The slot list (ctTimes) appears only for continuity courses.
         /// </summary>
         public RefundConfirmDialog(CourseBookItemResult courseBookItemData)
         {
@@ -34,13 +34,13 @@ namespace SoltaTix.Dialog
             InitializeComponent();
             if (IsContinuityTimes)
             {
-                ct1.Visibility = Visibility.Hidden;
-                ct2.Visibility = Visibility.Visible;
+                ctConfirm.Visibility = Visibility.Hidden;
+                ctTimes.Visibility = Visibility.Visible;
             }
             else
             {
-                ct1.Visibility = Visibility.Visible;
-                ct2.Visibility = Visibility.Hidden;
+                ctConfirm.Visibility = Visibility.Visible;
+                ctTimes.Visibility = Visibility.Hidden;
             }
             allTimes.Add(new RefundConfimData(_courseBookItemData) { IsSelected = true });
             if (_courseBookItemData.SubUserCourseBookItems != null && _courseBookItemData.SubUserCourseBookItems.Length > 0)
