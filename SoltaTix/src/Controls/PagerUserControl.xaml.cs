@@ -202,7 +202,7 @@ namespace SoltaTix.Controls
         /// </summary>
         /// <param name="sender"></param>
         /// <param name="e"></param>
-        private void Button_Click_1(object sender, RoutedEventArgs e)
+        private void Previous_Click(object sender, RoutedEventArgs e)
         {
             if (_curBtn == null) return;
             _isUpDownBtn = true;
@@ -231,7 +231,7 @@ namespace SoltaTix.Controls
         /// </summary>
         /// <param name="sender"></param>
         /// <param name="e"></param>
-        private void Button_Click(object sender, RoutedEventArgs e)
+        private void Next_Click(object sender, RoutedEventArgs e)
         {
             if (_curBtn == null) return;
             _isUpDownBtn = true;

@@ -97,7 +97,7 @@ namespace SoltaTix.Dialog
             }
         }
 
-        private void Button_Click(object sender, RoutedEventArgs e)
+        private void Cash_Click(object sender, RoutedEventArgs e)
         {
             // Null means no option checked or creation failed, with the error already shown.
             CreateOrderResult result = creatOrder();
@@ -130,7 +130,7 @@ namespace SoltaTix.Dialog
             }
         }
 
-        private void Button_Click_1(object sender, RoutedEventArgs e)
+        private void Wechat_Click(object sender, RoutedEventArgs e)
         {
             CreateOrderResult result = creatOrder();
             if (result == null) return;
@@ -159,7 +159,7 @@ namespace SoltaTix.Dialog
             }
         }
 
-        private void Button_Click_2(object sender, RoutedEventArgs e)
+        private void Alipay_Click(object sender, RoutedEventArgs e)
         {
             CreateOrderResult result = creatOrder();
             if (result == null) return;

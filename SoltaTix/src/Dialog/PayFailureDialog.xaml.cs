@@ -77,7 +77,7 @@ namespace SoltaTix.Dialog
             }
         }
 
-        private void Button_Click(object sender, RoutedEventArgs e)
+        private void Cash_Click(object sender, RoutedEventArgs e)
         {
             // DialogResult is set before the page button is clicked. This closes this dialog
             // first, so the page's payment flow does not run underneath it.
@@ -85,13 +85,13 @@ namespace SoltaTix.Dialog
             parentPage.btnCash.RaiseEvent(clickEvent);
         }
 
-        private void Button_Click_1(object sender, RoutedEventArgs e)
+        private void Wechat_Click(object sender, RoutedEventArgs e)
         {
             DialogResult = true;
             parentPage.btnWechatpay.RaiseEvent(clickEvent);
         }
 
-        private void Button_Click_2(object sender, RoutedEventArgs e)
+        private void Alipay_Click(object sender, RoutedEventArgs e)
         {
             DialogResult = true;
             parentPage.btnAlipay.RaiseEvent(clickEvent);            
