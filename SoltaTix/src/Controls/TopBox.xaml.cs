@@ -52,10 +52,10 @@ namespace SoltaTix.Controls
         }
 
         /// <summary>
-        /// Both Button_Click_1 buttons, the one in column 0 and the one next to the date, raise the
+        /// Both LastPlatform_Click buttons, the one in column 0 and the one next to the date, raise the
         /// same OnLastPlatformClick event.
         /// </summary>
-        private void Button_Click_1(object sender, RoutedEventArgs e)
+        private void LastPlatform_Click(object sender, RoutedEventArgs e)
         {
             if (OnLastPlatformClick != null) OnLastPlatformClick.Invoke(this, new EventArgs());
         }
