@@ -132,7 +132,7 @@ namespace SoltaTix.Dialog
             DialogResult = false;
         }
 
-        private void Button_Click(object sender, RoutedEventArgs e)
+        private void Print_Click(object sender, RoutedEventArgs e)
         {
             PrintHelper.PrintLocal(orderDetail, false);
         }
