@@ -132,7 +132,7 @@ namespace SoltaTix.Dialog
             DialogResult = false;
         }
 
-        private void Button_Click(object sender, RoutedEventArgs e)
+        private void Print_Click(object sender, RoutedEventArgs e)
         {
             PrintHelper.PrintLocal(orderDetail, false);
         }
@@ -161,9 +161,9 @@ namespace SoltaTix.Dialog
                             isCash = true;
                             continue;
                         }
-                        else if (pay.payId == (PayID)10000)
+                        else if (pay.payId == PayID.Other)
                         {
-                            OrderManage.Refund(orderDetail.orderId, (PayID)10000, App.admin);
+                            OrderManage.Refund(orderDetail.orderId, PayID.Other, App.admin);
                             exceptionPays.Add(pay.payId, true);
                             ++count;
                             continue;

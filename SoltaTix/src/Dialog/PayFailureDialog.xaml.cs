@@ -32,7 +32,7 @@ namespace SoltaTix.Dialog
             // recharge would use 0.
             if (member == null)
             {
-                panel1.Visibility = panel2.Visibility = Visibility.Collapsed;
+                panelMobile.Visibility = panelBalance.Visibility = Visibility.Collapsed;
             }
             else
             {
@@ -70,14 +70,14 @@ namespace SoltaTix.Dialog
                 {
                     // Only a confirmed recharge triggers a balance refresh. Any lookup failure is
                     // swallowed, so the old balance stays on screen.
-                    var b = await App.admin.GetRacebalance(userId);
-                    tbBalance.Text = b.data.ToString("N2");
+                    var balance = await App.admin.GetRacebalance(userId);
+                    tbBalance.Text = balance.data.ToString("N2");
                 }
                 catch { }
             }
         }
 
-        private void Button_Click(object sender, RoutedEventArgs e)
+        private void Cash_Click(object sender, RoutedEventArgs e)
         {
             // DialogResult is set before the page button is clicked. This closes this dialog
             // first, so the page's payment flow does not run underneath it.
@@ -85,13 +85,13 @@ namespace SoltaTix.Dialog
             parentPage.btnCash.RaiseEvent(clickEvent);
         }
 
-        private void Button_Click_1(object sender, RoutedEventArgs e)
+        private void Wechat_Click(object sender, RoutedEventArgs e)
         {
             DialogResult = true;
             parentPage.btnWechatpay.RaiseEvent(clickEvent);
         }
 
-        private void Button_Click_2(object sender, RoutedEventArgs e)
+        private void Alipay_Click(object sender, RoutedEventArgs e)
         {
             DialogResult = true;
             parentPage.btnAlipay.RaiseEvent(clickEvent);            
