@@ -53,16 +53,14 @@ namespace SoltaTix.Pages
 		/// </summary>
 		private async void Bind()
 		{
-			CallDataResult<TravelDetailResult> created;
 			try
 			{
 				App.mainWindow.LoadingShow("加载中..");
-				CallDataResult<TravelDetailResult> callDataResult = await App.admin.GetTravelDetailAsync(this.travelId);
-				created = callDataResult;
+				CallDataResult<TravelDetailResult> result = await App.admin.GetTravelDetailAsync(this.travelId);
 				App.mainWindow.LoadingHide();
-				if (created.status > 0)
+				if (result.status > 0)
 				{
-					this.data = created.data;
+					this.data = result.data;
 					this.tbArriveTime.Text = string.Concat("预计到达：", this.data.order.arrivetime);
 					DateTime dateTime = DateTime.Now;
 					// The arrival time is kept as text. Only a value that parses and lies in the
@@ -97,36 +95,22 @@ namespace SoltaTix.Pages
 					// already been refunded.
 					this.btnRefund.Visibility = (this.data.order == null || this.data.order.payment_status != 2 || this.data.order.refunded ? Visibility.Collapsed : Visibility.Visible);
 					this.btnPrint.Visibility = Visibility.Visible;
-					created = null;
-					CallMulDataResult<CourseBookItemResult> callMulDataResult = await App.admin.GetOrderCourseBookListAsync(this.data.order.ordercode);
-					CallMulDataResult<CourseBookItemResult> callMulDataResult1 = callMulDataResult;
-					callMulDataResult = null;
+					CallMulDataResult<CourseBookItemResult> courseBooks = await App.admin.GetOrderCourseBookListAsync(this.data.order.ordercode);
 					List<TravelVIPCourseBookDetailPage.StudentInfo> studentInfos = new List<TravelVIPCourseBookDetailPage.StudentInfo>();
 					this.itemSource.Clear();
-					CourseBookItemResult[] courseBookItemResultArray = callMulDataResult1.datas;
 					// A null datas array throws here and is shown as a load failure.
-					for (int i = 0; i < courseBookItemResultArray.Length; i++)
+					foreach (CourseBookItemResult courseBookItemResult in courseBooks.datas)
 					{
-						CourseBookItemResult courseBookItemResult = courseBookItemResultArray[i];
 						this.itemSource.Add(courseBookItemResult);
-						courseBookItemResult = null;
 					}
-					courseBookItemResultArray = null;
-					DAL.Model.v_StudentInfo[] students = this.data.students;
-					for (int j = 0; j < students.Length; j++)
+					foreach (DAL.Model.v_StudentInfo v_StudentInfo in this.data.students)
 					{
-						DAL.Model.v_StudentInfo v_StudentInfo = students[j];
 						studentInfos.Add(new TravelVIPCourseBookDetailPage.StudentInfo(v_StudentInfo));
-						v_StudentInfo = null;
 					}
-					students = null;
 					this.Students.ItemsSource = studentInfos;
-					callMulDataResult1 = null;
-					studentInfos = null;
 				}
-				created = null;
 			}
-			catch (KnightNotLoginException knightNotLoginException)
+			catch (KnightNotLoginException)
 			{
 				App.Unlogin();
 			}
@@ -171,10 +155,7 @@ namespace SoltaTix.Pages
 				// dialog once more, and stops the SelectionChanged caused by this line from
 				// opening a second dialog, because SelectedItem is then null.
 				this.Items.SelectedIndex = -1;
-				Nullable<bool> nullable = (new CourseProcessDialog((CourseBookItemResult)selectedItem)).ShowDialog();
-				bool? nullable1 = nullable;
-				bool flag = true;
-				if (nullable1.GetValueOrDefault() == flag & nullable1.HasValue)
+				if ((new CourseProcessDialog((CourseBookItemResult)selectedItem)).ShowDialog() == true)
 				{
 					this.Bind();
 				}
@@ -215,17 +196,17 @@ namespace SoltaTix.Pages
 		/// </summary>
 		private void getBitmapImage(string imagePath, Action<BitmapImage> callback)
 		{
-			string currentDirectory = TravelVIPCourseBookDetailPage.GetCachePath(imagePath);
-			if (currentDirectory == null)
+			string cachePath = TravelVIPCourseBookDetailPage.GetCachePath(imagePath);
+			if (cachePath == null)
 			{
 				return;
 			}
-			if (System.IO.File.Exists(currentDirectory))
+			if (System.IO.File.Exists(cachePath))
 			{
-				callback(new BitmapImage(new Uri(currentDirectory)));
+				callback(new BitmapImage(new Uri(cachePath)));
 				return;
 			}
-			WebRequest.SysSourceRequest.DownloadImageAsync(imagePath, currentDirectory, (BitmapImage res) => {
+			WebRequest.SysSourceRequest.DownloadImageAsync(imagePath, cachePath, (BitmapImage res) => {
 				callback(res);
 			});
 		}
@@ -238,51 +219,38 @@ namespace SoltaTix.Pages
 				{
 					// The refund preview is shown before anything is submitted; cancelling the
 					// dialog leaves the order untouched.
-					OrderRefundResult orderRefundResult = await App.admin.OrderCheckRefund(this.data.order.id);
-					OrderRefundResult orderRefundResult1 = orderRefundResult;
-					orderRefundResult = null;
-					Nullable<bool> nullable = MessageConfirmDialog.Show("确认退款吗？", string.Concat(new string[] { "订单支付金额:", this.data.order.real_amount.ToString("F2"), "元\r\n退款金额:", orderRefundResult1.refund_amount.ToString("F2"), "元\r\n退款手续费:", orderRefundResult1.refund_fee.ToString("F2"), "元" }));
-					Nullable<bool> nullable1 = nullable;
-					bool flag = true;
-					if (nullable1.GetValueOrDefault() == flag & nullable1.HasValue)
+					OrderRefundResult refundCheck = await App.admin.OrderCheckRefund(this.data.order.id);
+					if (MessageConfirmDialog.Show("确认退款吗？", string.Concat(new string[] { "订单支付金额:", this.data.order.real_amount.ToString("F2"), "元\r\n退款金额:", refundCheck.refund_amount.ToString("F2"), "元\r\n退款手续费:", refundCheck.refund_fee.ToString("F2"), "元" })) == true)
 					{
 						App.mainWindow.LoadingShow("提交中..");
-						OrderRefundResult created1 = await App.admin.OrderRefundAsync(this.data.order.ordercode, "");
-						OrderRefundResult orderRefundResult2 = created1;
-						created1 = null;
+						OrderRefundResult refund = await App.admin.OrderRefundAsync(this.data.order.ordercode, "");
 						App.mainWindow.LoadingHide();
 						// A completed refund is booked into the first amount column and a pending
 						// one into the second, each as refund_amount plus refund_fee; the other
 						// column gets 0. For example, a refund of 90 with a fee of 10 records 100
 						// in one of the two.
-						decimal num = (orderRefundResult2.completed ? orderRefundResult2.refund_amount + orderRefundResult2.refund_fee : 0m);
-						decimal num1 = (orderRefundResult2.completed ? 0m : orderRefundResult2.refund_amount + orderRefundResult2.refund_fee);
+						decimal balance = (refund.completed ? refund.refund_amount + refund.refund_fee : 0m);
+						decimal pending = (refund.completed ? 0m : refund.refund_amount + refund.refund_fee);
 						// The balance entry is written only after OrderRefundAsync returns; if
 						// that call throws, the catch blocks below run and no entry is written.
-						OrderManage.CreateBalanceLog(App.admin, this.data.order.id.Int2Guid(), OnlineOperates.Refund, CategoryType.Online, (OrderType)this.data.order.typeid, (PayID)orderRefundResult2.payment_id, 0m, num, num1, orderRefundResult2.refund_fee, DateTime.Now, true);
+						OrderManage.CreateBalanceLog(App.admin, this.data.order.id.Int2Guid(), OnlineOperates.Refund, CategoryType.Online, (OrderType)this.data.order.typeid, (PayID)refund.payment_id, 0m, balance, pending, refund.refund_fee, DateTime.Now, true);
 						MessageDialog.Show("退款", "退款成功！");
 						// The receipt is printed from this.data as it was before the reload on the
 						// next line, so it shows the order as loaded before the refund.
 						this.print(true, true);
 						this.TravelDetailPage_Loaded(null, null);
-						orderRefundResult2 = null;
 					}
-					orderRefundResult1 = null;
 				}
 			}
-			catch (KnightNotLoginException knightNotLoginException1)
+			catch (KnightNotLoginException)
 			{
-				KnightNotLoginException knightNotLoginException = knightNotLoginException1;
 				App.mainWindow.LoadingHide();
 				App.Unlogin();
 			}
-			catch (Exception exception1)
+			catch (Exception exception)
 			{
-				Exception exception = exception1;
-				Exception exception2 = exception;
 				App.mainWindow.LoadingHide();
-				MessageBox.Show(exception2.Message, "退款失败", MessageBoxButton.OK, MessageBoxImage.Hand);
-				exception2 = null;
+				MessageBox.Show(exception.Message, "退款失败", MessageBoxButton.OK, MessageBoxImage.Hand);
 			}
 		}
 
@@ -290,35 +258,26 @@ namespace SoltaTix.Pages
 		{
 			if (this.data != null)
 			{
-				Nullable<bool> nullable = MessageConfirmDialog.Show("确认行程", "确认该行程吗？");
-				Nullable<bool> nullable1 = nullable;
-				bool flag = true;
-				if (nullable1.GetValueOrDefault() == flag & nullable1.HasValue)
+				if (MessageConfirmDialog.Show("确认行程", "确认该行程吗？") == true)
 				{
 					App.mainWindow.LoadingShow("提交中..");
 					try
 					{
-						CallDataResult<OrderPaymentResult[]> callDataResult = await App.admin.TravelComplateAsync(this.data.travelItinerary.id);
-						CallDataResult<OrderPaymentResult[]> callDataResult1 = callDataResult;
-						callDataResult = null;
+						CallDataResult<OrderPaymentResult[]> result = await App.admin.TravelComplateAsync(this.data.travelItinerary.id);
 						App.mainWindow.LoadingHide();
-						if (callDataResult1.status <= 0)
+						if (result.status <= 0)
 						{
-							MessageBox.Show(callDataResult1.message, "行程确认失败", MessageBoxButton.OK, MessageBoxImage.Hand);
+							MessageBox.Show(result.message, "行程确认失败", MessageBoxButton.OK, MessageBoxImage.Hand);
 						}
 						else
 						{
-							OrderPaymentResult[] data = callDataResult1.data;
-							for (int i = 0; i < data.Length; i++)
+							foreach (OrderPaymentResult orderPaymentResult in result.data)
 							{
-								OrderPaymentResult orderPaymentResult = data[i];
 								// One balance entry is written per payment line, for the amount
 								// still held on it (value minus refundedAmount). For example, a
 								// payment of 300 with 50 already refunded logs 250.
 								OrderManage.CreateBalanceLog(App.admin, this.data.order.id.Int2Guid(), OnlineOperates.Complete, CategoryType.Online, (OrderType)this.data.order.typeid, (PayID)orderPaymentResult.payid, orderPaymentResult.value - orderPaymentResult.refundedAmount, 0m, 0m, 0m, DateTime.Now, true);
-								orderPaymentResult = null;
 							}
-							data = null;
 							MessageDialog.Show("确认行程", "行程确认成功！");
 							// The reload runs in the background while print starts at once. Both
 							// read this.data, so the receipt may use either the old or the
@@ -326,21 +285,16 @@ namespace SoltaTix.Pages
 							this.TravelDetailPage_Loaded(null, null);
 							this.print(true, false);
 						}
-						callDataResult1 = null;
 					}
-					catch (KnightNotLoginException knightNotLoginException)
+					catch (KnightNotLoginException)
 					{
-						KnightNotLoginException knightNotLoginException1 = knightNotLoginException;
 						App.mainWindow.LoadingHide();
 						App.Unlogin();
 					}
-					catch (Exception exception1)
+					catch (Exception exception)
 					{
-						Exception exception = exception1;
-						Exception exception2 = exception;
 						App.mainWindow.LoadingHide();
-						MessageBox.Show(exception2.Message, "行程确认失败", MessageBoxButton.OK, MessageBoxImage.Hand);
-						exception2 = null;
+						MessageBox.Show(exception.Message, "行程确认失败", MessageBoxButton.OK, MessageBoxImage.Hand);
 					}
 				}
 			}
@@ -362,7 +316,7 @@ namespace SoltaTix.Pages
 		{
 			if (this.data.order.typeid != 16)
 			{
-				Tuple<string, decimal, decimal>[] array = this.data.orderPayments.Select<OrderPaymentResult, Tuple<string, decimal, decimal>>((OrderPaymentResult p) => new Tuple<string, decimal, decimal>(EnumUtil.GetDescription((PayID)p.payid, true), p.value, 0m)).ToArray<Tuple<string, decimal, decimal>>();
+				Tuple<string, decimal, decimal>[] payments = this.data.orderPayments.Select<OrderPaymentResult, Tuple<string, decimal, decimal>>((OrderPaymentResult p) => new Tuple<string, decimal, decimal>(EnumUtil.GetDescription((PayID)p.payid, true), p.value, 0m)).ToArray<Tuple<string, decimal, decimal>>();
 				ProjectInfo[] projectInfoArray = this.data.appointments.Select<OrderInfo_Projects, ProjectInfo>((OrderInfo_Projects p) => {
 					ProjectInfo projectInfo = new ProjectInfo()
 					{
@@ -381,14 +335,12 @@ namespace SoltaTix.Pages
 					}
 					return projectInfo;
 				}).ToArray<ProjectInfo>();
-				PrintHelper.PrintTravel(this.data.order.id, this.data.order.ordercode, this.data.order.price, projectInfoArray, array, twice, refunded);
+				PrintHelper.PrintTravel(this.data.order.id, this.data.order.ordercode, this.data.order.price, projectInfoArray, payments, twice, refunded);
 			}
 			else
 			{
-				CallMulDataResult<CourseBookItemResult> itemsAsync = await App.admin.GetCourseBookListByOrderAsync(this.data.order.ordercode, new Action(App.Unlogin));
-				CallMulDataResult<CourseBookItemResult> callMulDataResult = itemsAsync;
-				itemsAsync = null;
-				PrintHelper.PrintCourse(this.data.order.id, this.data.order.ordercode, this.data.order.price, callMulDataResult.datas, (
+				CallMulDataResult<CourseBookItemResult> courseBooks = await App.admin.GetCourseBookListByOrderAsync(this.data.order.ordercode, new Action(App.Unlogin));
+				PrintHelper.PrintCourse(this.data.order.id, this.data.order.ordercode, this.data.order.price, courseBooks.datas, (
 					from p in this.data.orderPayments
 					select new Tuple<string, decimal, decimal>(EnumUtil.GetDescription((PayID)p.payid, true), p.value, 0m)).ToArray<Tuple<string, decimal, decimal>>(), twice, refunded);
 			}
@@ -491,17 +443,17 @@ namespace SoltaTix.Pages
 				this.type = this.GetVIPTypeDisplay(type);
 				if (!string.IsNullOrEmpty(item.identityImage))
 				{
-					string environmentCurrentDirectory = TravelVIPCourseBookDetailPage.GetCachePath(item.identityImage);
-					if (environmentCurrentDirectory == null)
+					string cachePath = TravelVIPCourseBookDetailPage.GetCachePath(item.identityImage);
+					if (cachePath == null)
 					{
 					}
-					else if (System.IO.File.Exists(environmentCurrentDirectory))
+					else if (System.IO.File.Exists(cachePath))
 					{
-						this.headImage = new BitmapImage(new Uri(environmentCurrentDirectory));
+						this.headImage = new BitmapImage(new Uri(cachePath));
 					}
 					else
 					{
-						WebRequest.SysSourceRequest.DownloadImageAsync(item.identityImage, environmentCurrentDirectory, (BitmapImage res) => {
+						WebRequest.SysSourceRequest.DownloadImageAsync(item.identityImage, cachePath, (BitmapImage res) => {
 							this.headImage = res;
 						});
 					}
@@ -600,17 +552,17 @@ namespace SoltaTix.Pages
 			{
 				if (!string.IsNullOrEmpty(item.avatar))
 				{
-					string environmentCurrentDirectory = TravelVIPCourseBookDetailPage.GetCachePath(item.avatar);
-					if (environmentCurrentDirectory == null)
+					string cachePath = TravelVIPCourseBookDetailPage.GetCachePath(item.avatar);
+					if (cachePath == null)
 					{
 					}
-					else if (System.IO.File.Exists(environmentCurrentDirectory))
+					else if (System.IO.File.Exists(cachePath))
 					{
-						this.avatar = new BitmapImage(new Uri(environmentCurrentDirectory));
+						this.avatar = new BitmapImage(new Uri(cachePath));
 					}
 					else
 					{
-						WebRequest.SysSourceRequest.DownloadImageAsync(item.avatar, environmentCurrentDirectory, (BitmapImage res) => {
+						WebRequest.SysSourceRequest.DownloadImageAsync(item.avatar, cachePath, (BitmapImage res) => {
 							this.avatar = res;
 						});
 					}
