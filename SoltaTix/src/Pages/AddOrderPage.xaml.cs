@@ -169,13 +169,13 @@ namespace SoltaTix.Pages {
         #region 大类按钮
         private void Category_Click(object sender, RoutedEventArgs e) {
             foreach (CategoryItem item in CategoryNode.ItemsSource) item.isCheck = false;
-            var item1 = (sender as FrameworkElement).DataContext as CategoryItem;
-            item1.isCheck = true;
+            var category = (sender as FrameworkElement).DataContext as CategoryItem;
+            category.isCheck = true;
 
             projectList.Clear();
-            var count = item1.subNodes.Count;
+            var count = category.subNodes.Count;
             for (int i = 0; i < count; i++) {
-                var node = item1.subNodes[i];
+                var node = category.subNodes[i];
                 // Earlier buttons get a higher z-index, for example 3, 2, 1 for three nodes, so
                 // each one draws over the next.
                 node.zIndex = count - i;
@@ -354,8 +354,7 @@ namespace SoltaTix.Pages {
             }
             // True only when every copy was removed. For example, with one copy in an unlocked
             // cart and one in a locked cart, all is 2 and newCount is 1, so it returns false.
-            var ret = (newCount == all);
-            return ret;
+            return (newCount == all);
         }
 
         /// <summary>
@@ -481,8 +480,8 @@ namespace SoltaTix.Pages {
             if (e.OriginalSource is Image) return;
             // Expects the fifth child of the panel to be the CheckBox. Clicks on images are
             // skipped so the image preview handler takes them.
-            var b = ((sender as Panel).Children[4] as CheckBox);
-            if (b != null) b.IsChecked = !b.IsChecked;
+            var checkBox = ((sender as Panel).Children[4] as CheckBox);
+            if (checkBox != null) checkBox.IsChecked = !checkBox.IsChecked;
         }
 
         /// <summary>
