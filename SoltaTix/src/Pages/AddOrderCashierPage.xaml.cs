@@ -180,11 +180,11 @@ namespace SoltaTix.Pages
                 // just animate until they are selected.
                 if (Convert.ToInt32(img.Tag) == tabControl.SelectedIndex)
                 {
-                    var s = App.shoppingCarts[tabControl.SelectedIndex];
-                    MessageDialog.Show("新消息", string.Format("你提交的购物车{0}的折扣申请已经审核，\r\n审核结果：{1}", tabControl.SelectedIndex + 1, ShoppingCart.auditStatusName[s.auditStatus]));
+                    var cart = App.shoppingCarts[tabControl.SelectedIndex];
+                    MessageDialog.Show("新消息", string.Format("你提交的购物车{0}的折扣申请已经审核，\r\n审核结果：{1}", tabControl.SelectedIndex + 1, ShoppingCart.auditStatusName[cart.auditStatus]));
                     // Clearing newRemind keeps the same audit result from being announced again on
                     // the next tab switch.
-                    s.newRemind = false;
+                    cart.newRemind = false;
                 }
             }
             else
@@ -217,26 +217,26 @@ namespace SoltaTix.Pages
         /// </summary>
         private void tabControl_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
-            var s = App.shoppingCarts[tabControl.SelectedIndex];
+            var cart = App.shoppingCarts[tabControl.SelectedIndex];
 
-            rbDiscount.DataContext = s;
+            rbDiscount.DataContext = cart;
 
-            mask.DataContext = s;
-            maskSubmit.DataContext = s;
-            maskAuditing.DataContext = s;
+            mask.DataContext = cart;
+            maskSubmit.DataContext = cart;
+            maskAuditing.DataContext = cart;
 
-            shoppingCartPanel.DataContext = s;
-            gridCaculate.DataContext = s;
+            shoppingCartPanel.DataContext = cart;
+            gridCaculate.DataContext = cart;
 
             Number_Click(numKeyboard.btnCancel, null);
 
             if (loaded)
             {
-                if (s.newRemind)
+                if (cart.newRemind)
                 {
 
-                    MessageDialog.Show("新消息", string.Format("你提交的购物车{0}的折扣申请已经审核，\r\n审核结果：{1}", tabControl.SelectedIndex + 1, ShoppingCart.auditStatusName[s.auditStatus]));
-                    s.newRemind = false;
+                    MessageDialog.Show("新消息", string.Format("你提交的购物车{0}的折扣申请已经审核，\r\n审核结果：{1}", tabControl.SelectedIndex + 1, ShoppingCart.auditStatusName[cart.auditStatus]));
+                    cart.newRemind = false;
                 }
             }
         }
@@ -445,7 +445,7 @@ namespace SoltaTix.Pages
             {
                 // The first range covers the main-row digit keys D0 to D9 and the second covers
                 // NumPad0 to NumPad9. Stripping the prefix from "D7" or "NumPad7" gives 7.
-                if (((int)e.Key >= 34 && (int)e.Key <= 43) || ((int)e.Key >= 74 && (int)e.Key <= 83))
+                if ((e.Key >= Key.D0 && e.Key <= Key.D9) || (e.Key >= Key.NumPad0 && e.Key <= Key.NumPad9))
                 {
                     var n = int.Parse(e.Key.ToString().Replace("NumPad", "").Replace("D", ""));
                     Number_Click(numKeyboard.btnNumbers[n], null);
@@ -674,18 +674,18 @@ namespace SoltaTix.Pages
                 var orderInfo = shoppingCart.CreateOrder(App.admin);
                 if (await checkHorseCoach(orderInfo))
                 {
-                    MemberpayResult r;
+                    MemberpayResult memberpayResult;
 
                     try//扣费
                     {
-                        r = await App.admin.MemberpayAsync(orderInfo.orderNO, memberPayDialog.Value, shoppingCart.totalMemberIncome);
+                        memberpayResult = await App.admin.MemberpayAsync(orderInfo.orderNO, memberPayDialog.Value, shoppingCart.totalMemberIncome);
 
 
                         App.mainWindow.LoadingHide();
 
                         // Records only the card portion. The remainder is recorded separately by
                         // whichever channel pays it.
-                        OrderManage.PayComplete(App.admin, orderInfo.orderId, shoppingCart.totalMemberIncome, PayID.RaceMember, DateTime.Parse(r.gmtPayment), 0, 0, 0, "", r.trade_no);//付款记录
+                        OrderManage.PayComplete(App.admin, orderInfo.orderId, shoppingCart.totalMemberIncome, PayID.RaceMember, DateTime.Parse(memberpayResult.gmtPayment), 0, 0, 0, "", memberpayResult.trade_no);//付款记录
 
                     }
                     catch (System.Net.WebException)
@@ -725,7 +725,7 @@ namespace SoltaTix.Pages
 
                     if (remainPay == 0)
                     {
-                        PaySuccessedDialog dialog = new PaySuccessedDialog(orderInfo.payAmount, r.raceMember);    //支付成功界面
+                        PaySuccessedDialog dialog = new PaySuccessedDialog(orderInfo.payAmount, memberpayResult.raceMember);    //支付成功界面
                         dialog.ShowDialog();
                         finish(shoppingCart, orderInfo.orderId);
                     }
@@ -734,7 +734,7 @@ namespace SoltaTix.Pages
                         // Called once per chosen channel for the remainder. The dialog is made
                         // invisible while the channel's own dialog is open, and a true return
                         // completes it.
-                        PaySuccessedDialog2 dialog = new PaySuccessedDialog2(shoppingCart.totalMemberIncome, remainPay, r.raceMember, (self, payId) =>
+                        PaySuccessedDialog2 dialog = new PaySuccessedDialog2(shoppingCart.totalMemberIncome, remainPay, memberpayResult.raceMember, (self, payId) =>
                         {
                             switch (payId)
                             {
@@ -818,7 +818,7 @@ namespace SoltaTix.Pages
                             App.mainWindow.LoadingShow("退款中");
                             try
                             {
-                                bool isOk = await App.admin.RefundOrder(r.trade_no, shoppingCart.totalMemberIncome, "");
+                                bool isOk = await App.admin.RefundOrder(memberpayResult.trade_no, shoppingCart.totalMemberIncome, "");
                                 App.mainWindow.LoadingHide();
                                 if (isOk)
                                 {
@@ -859,17 +859,17 @@ namespace SoltaTix.Pages
                     try
                     {
 
-                        var r = await App.admin.AlipayAsync(orderInfo.orderNO, aliPayDialog.Value, orderInfo.payAmount, OrderManage.GetGoodsDetail(orderInfo.orderId));
+                        var payResult = await App.admin.AlipayAsync(orderInfo.orderNO, aliPayDialog.Value, orderInfo.payAmount, OrderManage.GetGoodsDetail(orderInfo.orderId));
 
                         App.mainWindow.LoadingHide();
 
                         DateTime gmtPayment;
                         // Falls back to the local time when Alipay returns no readable payment
                         // time.
-                        if (string.IsNullOrEmpty(r.gmtPayment) || !DateTime.TryParse(r.gmtPayment, out gmtPayment))
+                        if (string.IsNullOrEmpty(payResult.gmtPayment) || !DateTime.TryParse(payResult.gmtPayment, out gmtPayment))
                             gmtPayment = DateTime.Now;
 
-                        OrderManage.PayComplete(App.admin, orderInfo.orderId, orderInfo.payAmount, PayID.Alipay, gmtPayment, 0, 0, 0, "", r.trade_no);
+                        OrderManage.PayComplete(App.admin, orderInfo.orderId, orderInfo.payAmount, PayID.Alipay, gmtPayment, 0, 0, 0, "", payResult.trade_no);
 
                         finish(shoppingCart, orderInfo.orderId);//清空购物车
 
@@ -914,11 +914,11 @@ namespace SoltaTix.Pages
                     try
                     {
 
-                        var r = await App.admin.TenpayAsync(orderInfo.orderNO, weixinDialog.Value, orderInfo.payAmount);
+                        var payResult = await App.admin.TenpayAsync(orderInfo.orderNO, weixinDialog.Value, orderInfo.payAmount);
 
                         App.mainWindow.LoadingHide();
 
-                        OrderManage.PayComplete(App.admin, orderInfo.orderId, orderInfo.payAmount, PayID.Tenpay, DateTime.ParseExact(r.gmtPayment, "yyyyMMddHHmmss", System.Globalization.CultureInfo.CurrentCulture), 0, 0, 0, "", r.trade_no);//付款记录
+                        OrderManage.PayComplete(App.admin, orderInfo.orderId, orderInfo.payAmount, PayID.Tenpay, DateTime.ParseExact(payResult.gmtPayment, "yyyyMMddHHmmss", System.Globalization.CultureInfo.CurrentCulture), 0, 0, 0, "", payResult.trade_no);//付款记录
 
                         finish(shoppingCart, orderInfo.orderId);//清空购物车
 
