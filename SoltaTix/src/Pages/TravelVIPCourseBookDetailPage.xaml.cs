@@ -314,7 +314,7 @@ namespace SoltaTix.Pages
 		/// </summary>
 		private async void print(bool twice, bool refunded = false)
 		{
-			if (this.data.order.typeid != 16)
+			if (this.data.order.typeid != (int)OrderType.Classes)
 			{
 				Tuple<string, decimal, decimal>[] payments = this.data.orderPayments.Select<OrderPaymentResult, Tuple<string, decimal, decimal>>((OrderPaymentResult p) => new Tuple<string, decimal, decimal>(EnumUtil.GetDescription((PayID)p.payid, true), p.value, 0m)).ToArray<Tuple<string, decimal, decimal>>();
 				ProjectInfo[] projectInfoArray = this.data.appointments.Select<OrderInfo_Projects, ProjectInfo>((OrderInfo_Projects p) => {

@@ -286,17 +286,17 @@ namespace SoltaTix.Pages
 
         private void Items_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
-            object obj = ((Selector)sender).SelectedItem;
-            if (obj != null)
+            object selectedItem = ((Selector)sender).SelectedItem;
+            if (selectedItem != null)
             {
-                TravelItineraryResult itinerary = (TravelItineraryResult)obj;
+                TravelItineraryResult itinerary = (TravelItineraryResult)selectedItem;
                 var travelId = itinerary.id;
 
                 // Code 16 opens its own detail page; every other type uses the general detail
                 // page.
                 switch (itinerary.travelType)
                 {
-                    case 16://体系课程
+                    case (int)DAL.Model.TravelType.Classes://体系课程
                         TravelVIPCourseBookDetailPage detailPage = new TravelVIPCourseBookDetailPage(travelId, this);
                         App.mainWindow.navigate(detailPage);
                         break;
