@@ -98,7 +98,7 @@ namespace SoltaTix.Pages
             dpEndDate.SelectedDate = _endDate = DateTime.Now.Date;
             radioStatus.ItemsSource = ocStatus;
             Items.ItemsSource = itemSource;
-            Loaded += OrderSearchPage_Loaded;
+            Loaded += CourseBookSearchPage_Loaded;
         }
         /// <summary>
         /// Resets the filters and page to defaults without loading. Bind runs from the Loaded
@@ -113,7 +113,7 @@ namespace SoltaTix.Pages
             tbKeyword.Text = _keyword = "";
             _pageIndex = 1;
         }
-        void OrderSearchPage_Loaded(object sender, RoutedEventArgs e)
+        void CourseBookSearchPage_Loaded(object sender, RoutedEventArgs e)
         {
             Bind();
         }

@@ -36,10 +36,10 @@ namespace SoltaTix.Pages
 			this.parent = parent;
 			this.travelId = id;
 			this.Items.ItemsSource = this.itemSource;
-			this.Loaded += this.TravelDetailPage_Loaded;
+			this.Loaded += this.TravelVIPCourseBookDetailPage_Loaded;
 		}
 
-		private void TravelDetailPage_Loaded(object sender, RoutedEventArgs e)
+		private void TravelVIPCourseBookDetailPage_Loaded(object sender, RoutedEventArgs e)
 		{
 			this.Bind();
 		}
@@ -238,7 +238,7 @@ namespace SoltaTix.Pages
 						// The receipt is printed from this.data as it was before the reload on the
 						// next line, so it shows the order as loaded before the refund.
 						this.print(true, true);
-						this.TravelDetailPage_Loaded(null, null);
+						this.TravelVIPCourseBookDetailPage_Loaded(null, null);
 					}
 				}
 			}
@@ -282,7 +282,7 @@ namespace SoltaTix.Pages
 							// The reload runs in the background while print starts at once. Both
 							// read this.data, so the receipt may use either the old or the
 							// reloaded order.
-							this.TravelDetailPage_Loaded(null, null);
+							this.TravelVIPCourseBookDetailPage_Loaded(null, null);
 							this.print(true, false);
 						}
 					}
