@@ -44,16 +44,16 @@ namespace SoltaTix.Pages
             {
                 App.mainWindow.LoadingShow("加载中..");
 
-                var r = await App.admin.GetOrderDetailAsync(this.orderId);
+                var result = await App.admin.GetOrderDetailAsync(this.orderId);
 
                 // The overlay is hidden here after a completed call; if the await throws, the
                 // catches below hide it.
                 App.mainWindow.LoadingHide();
                 // A non-positive status leaves every field blank and data null, which makes the
                 // refund handler do nothing.
-                if (r.status > 0)
+                if (result.status > 0)
                 {
-                    this.data = r.data;
+                    this.data = result.data;
 
                     this.tbArriveTime.Text = "预计到达：" + data.order.arrivetime;
                     DateTime arriveTime;
@@ -157,7 +157,7 @@ namespace SoltaTix.Pages
                         App.mainWindow.LoadingShow("提交中..");
                         // The result is not checked and the page is not reloaded, so the refund
                         // button and amounts keep their earlier state.
-                        var r = await App.admin.OrderRefundAsync(data.order.ordercode, "");
+                        await App.admin.OrderRefundAsync(data.order.ordercode, "");
                         App.mainWindow.LoadingHide();
                     }
 

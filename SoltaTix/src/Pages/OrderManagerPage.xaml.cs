@@ -165,24 +165,24 @@ namespace SoltaTix.Pages
                 var result = await App.admin.GetOrderListAsync(this.StartDate, this.EndDate, this.OrderType, this.PaymentStatus, this.Keyword, this.PageIndex, 9);
                 for (int i = 0; i < result.datas.Length; i++)
                 {
-                    var t = result.datas[i];
+                    var order = result.datas[i];
                     // Rows alternate white and transparent by index within the current page.
                     itemSource.Add(new OrderInfo
                     {
                         background = i % 2 == 0 ? Brushes.White : Brushes.Transparent,
-                        id = t.id,
-                        appointDate = t.appointdate.ToString("yyyy-MM-dd"),
-                        orderTitle = string.IsNullOrEmpty(t.ordertitle) ? "普通活动" : t.ordertitle,
-                        orderCode = t.ordercode,
-                        userName = t.username,
-                        mobile = t.mobile,
-                        paymentId = OrderManagerPage.OrderInfo.GetOrderPayment(t.payment_id),
-                        paymentStatus = OrderManagerPage.OrderInfo.GetPaymentStatus(t.payment_status),
-                        stepStatusMsg = t.stepStatusMsg,
-                        arriveTime = t.arrivetime,
-                        raceIncome = t.raceIncome.ToString("N2") + "元",
-                        payableAmount = t.payable_amount.ToString("N2") + "元",
-                        cashAmount = t.cash_amount.ToString("N2") + "元"
+                        id = order.id,
+                        appointDate = order.appointdate.ToString("yyyy-MM-dd"),
+                        orderTitle = string.IsNullOrEmpty(order.ordertitle) ? "普通活动" : order.ordertitle,
+                        orderCode = order.ordercode,
+                        userName = order.username,
+                        mobile = order.mobile,
+                        paymentId = OrderManagerPage.OrderInfo.GetOrderPayment(order.payment_id),
+                        paymentStatus = OrderManagerPage.OrderInfo.GetPaymentStatus(order.payment_status),
+                        stepStatusMsg = order.stepStatusMsg,
+                        arriveTime = order.arrivetime,
+                        raceIncome = order.raceIncome.ToString("N2") + "元",
+                        payableAmount = order.payable_amount.ToString("N2") + "元",
+                        cashAmount = order.cash_amount.ToString("N2") + "元"
                     });
                 }
                 // The total is only taken on page 1, and the pager keeps it while paging. Every
@@ -245,22 +245,22 @@ namespace SoltaTix.Pages
             /// id, including a sum such as 12, shows "-". The trailing '+' is trimmed, so 8 shows
             /// "微信".
             /// </summary>
-            public static string GetOrderPayment(int _payid)
+            public static string GetOrderPayment(int payid)
             {
                 string result = String.Empty;
-                if (_payid == 4)
+                if (payid == (int)PayID.Alipay)
                 {
                     result += "支付宝+";
                 }
-                if (_payid == 8)
+                if (payid == (int)PayID.Tenpay)
                 {
                     result += "微信+";
                 }
-                if (_payid == 16)
+                if (payid == (int)PayID.SPDBank)
                 {
                     result += "浦发+";
                 }
-                if (_payid == 32)
+                if (payid == (int)PayID.TenpayMP)
                 {
                     result += "微信公众号+";
                 }
