@@ -175,18 +175,18 @@ namespace SoltaTix.Pages
         {
             if (dpStartDate.SelectedDate != null)
             {
-                DateTime d = dpStartDate.SelectedDate.Value.Date;
-                DateTime dtStart = d, dtEnd = d.AddDays(1);
+                DateTime day = dpStartDate.SelectedDate.Value.Date;
+                DateTime dtStart = day, dtEnd = day.AddDays(1);
 
                 // Before-14:00 wins if both boxes are somehow checked. The click handlers keep at
                 // most one of them checked.
                 if (cbBefore.IsChecked == true)
                 {
-                    dtEnd = d.AddHours(14);
+                    dtEnd = day.AddHours(14);
                 }
                 else if (cbAfter.IsChecked == true)
                 {
-                    dtStart = d.AddHours(14);
+                    dtStart = day.AddHours(14);
                 }
                 Bind(dtStart, dtEnd, pageIndex, more);
             }
@@ -284,21 +284,21 @@ namespace SoltaTix.Pages
 
         private void CheckBox_Click(object sender, RoutedEventArgs e)
         {
-            int t = datas.Sum(p => p.images.Count(i => i.isCheck));
-            // Requiring t > 0 keeps select-all unchecked when the list is empty.
-            cbAllCheck.IsChecked = (t > 0 && t == datas.Sum(p => p.images.Count));
+            int checkedCount = datas.Sum(p => p.images.Count(i => i.isCheck));
+            // Requiring checkedCount > 0 keeps select-all unchecked when the list is empty.
+            cbAllCheck.IsChecked = (checkedCount > 0 && checkedCount == datas.Sum(p => p.images.Count));
         }
 
         private void Scroll_ScrollChanged(object sender, ScrollChangedEventArgs e)
         {
             if (scroll.VerticalOffset >= scroll.ScrollableHeight)
             {
-                int i = Convert.ToInt32(scroll.Tag);
-                if (i > 0)
+                int nextPage = Convert.ToInt32(scroll.Tag);
+                if (nextPage > 0)
                 {
                     // No further page is fetched until this one ends and sets the next.
                     scroll.Tag = 0;
-                    Bind(i, true);
+                    Bind(nextPage, true);
                 }
             }
         }
@@ -396,10 +396,10 @@ namespace SoltaTix.Pages
 
             // Full images are cached under the same ./cache root using the unprefixed path,
             // separate from the m_ thumbnails.
-            string p = System.Environment.CurrentDirectory + "/cache" + img.filePath;
-            if (File.Exists(p))
+            string localPath = System.Environment.CurrentDirectory + "/cache" + img.filePath;
+            if (File.Exists(localPath))
             {
-                BitmapImage bitmapImg = new BitmapImage(new Uri(p));
+                BitmapImage bitmapImg = new BitmapImage(new Uri(localPath));
 
                 ImageShowDialog.Show(img.id.ToString(), bitmapImg);
             }
@@ -407,7 +407,7 @@ namespace SoltaTix.Pages
             {
                 App.mainWindow.LoadingShow("加载中");
 
-                WebRequest.SysSourceRequest.DownloadImageAsync(img.filePath, p, imageFromWeb =>
+                WebRequest.SysSourceRequest.DownloadImageAsync(img.filePath, localPath, imageFromWeb =>
                 {
                     App.mainWindow.LoadingHide();
 
