@@ -116,19 +116,19 @@ namespace SoltaTix.Pages
         private async void bindInfo()
         {
             App.mainWindow.LoadingShow("加载中..");
-            var list = await App.admin.GetUserInfoAsync(this.userId);
-            if (list.status <= 0)
+            var result = await App.admin.GetUserInfoAsync(this.userId);
+            if (result.status <= 0)
             {
                 App.mainWindow.LoadingHide();
-                showMessage("错误", list.message);
+                showMessage("错误", result.message);
                 return;
             }
 
             // Falls back to linkphone only when mobile is null. An empty mobile is kept.
-            list.data.mobile = list.data.mobile??list.data.linkphone;
+            result.data.mobile = result.data.mobile??result.data.linkphone;
             // Stored in the field as well as the DataContext, so the header bindings read info.*
             // and headImage from this wrapper.
-            this.DataContext = this.data = new UserNotifyInfo(list.data);
+            this.DataContext = this.data = new UserNotifyInfo(result.data);
             App.mainWindow.LoadingHide();
         }
 

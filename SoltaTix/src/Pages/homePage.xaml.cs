@@ -201,8 +201,8 @@ namespace SoltaTix.Pages
             // notices stays null when loading failed, so the button then does nothing.
             if (notices != null && notices.Length > 0)
             {
-                var d = new AnnonucementDialog(notices);
-                d.ShowDialog();
+                var dialog = new AnnonucementDialog(notices);
+                dialog.ShowDialog();
             }
         }
 
@@ -226,8 +226,8 @@ namespace SoltaTix.Pages
         private void btnHorse_Click(object sender, RoutedEventArgs e)
         {
             // The host setting is joined without a separator, so it needs a trailing slash.
-            string physlFilePath = ConfigurationManager.AppSettings["host"] + "admin/index.aspx";
-            Process.Start(physlFilePath);
+            string url = ConfigurationManager.AppSettings["host"] + "admin/index.aspx";
+            Process.Start(url);
         }
 
 
