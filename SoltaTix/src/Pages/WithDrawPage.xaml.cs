@@ -58,12 +58,12 @@ namespace SoltaTix.Pages
         void LoadBalance()
         {
             App.mainWindow.LoadingShow("加载中..");
-            App.admin.GetRaceBalanceAysnc((decimal? p) =>
+            App.admin.GetRaceBalanceAysnc((decimal? raceBalance) =>
             {
                 App.mainWindow.LoadingHide();
                 // A null result leaves the balance unknown, which keeps vertify failing and
                 // Button_Click returning early, so no withdrawal can be requested.
-                balance = p;
+                balance = raceBalance;
                 if (balance.HasValue)
                 {
                     tbMoney.Text = balance.Value.ToString("N2");
@@ -76,17 +76,17 @@ namespace SoltaTix.Pages
         void BindList(int pageIndex,bool more)
         {
             App.mainWindow.LoadingShow("加载中..");
-            App.admin.WithDrawCashListAsync(pageIndex, 10, (CallMulDataResult<PresentApplicationResult> p) =>
+            App.admin.WithDrawCashListAsync(pageIndex, 10, (CallMulDataResult<PresentApplicationResult> result) =>
                 {
                     App.mainWindow.LoadingHide();
-                    if (p != null && p.status > 0)
+                    if (result != null && result.status > 0)
                     {
                         if (!more)
                             itemSource.Clear();
                         // Stripe index restarts at zero on each page, so alternating colours are
                         // per page rather than across the whole list.
                         int i = 0;
-                        foreach(PresentApplicationResult data in p.datas)
+                        foreach(PresentApplicationResult data in result.datas)
                             itemSource.Add(new Item
                             {
                                 name = data.applicantname,
@@ -98,7 +98,7 @@ namespace SoltaTix.Pages
                             });
                         // More is offered while fewer rows are shown than the server total; Tag
                         // holds the next page index for btnMore_MouseDown.
-                        if (itemSource.Count < p.totalCount)
+                        if (itemSource.Count < result.totalCount)
                         {
                             btnMore.Visibility = Visibility.Visible;
                             btnMore.Tag = pageIndex + 1;
@@ -163,17 +163,17 @@ namespace SoltaTix.Pages
                 if (dialog.ShowDialog() == true)
                 {
                     App.mainWindow.LoadingShow("提交中..");
-                    App.admin.WithDrawCashCommitAsync(money, "", (CallResult p) =>
+                    App.admin.WithDrawCashCommitAsync(money, "", (CallResult result) =>
                     {
                         // The input is cleared on every outcome, including errors.
                         txtMoney.Text = "";
                         App.mainWindow.LoadingHide();
-                        if (p == null)
+                        if (result == null)
                             MessageBox.Show("网络错误");
-                        else if (p.status > 0)
+                        else if (result.status > 0)
                             LoadBalance();
                         else
-                            MessageBox.Show(p.message, "发生错误", MessageBoxButton.OK, MessageBoxImage.Error);
+                            MessageBox.Show(result.message, "发生错误", MessageBoxButton.OK, MessageBoxImage.Error);
                     }, App.Unlogin);
                 }
             }

@@ -203,14 +203,14 @@ namespace SoltaTix.Pages
             App.mainWindow.LoadingShow("加载中..");
             // Every query asks for page size 9. PageIndex is 1-based and every filter change
             // resets it to 1 before this call.
-            App.admin.GetTravelItinerariesAsync(StartDate, EndDate, Status, TravelType, Keyword, PageIndex, 9, (p) =>
+            App.admin.GetTravelItinerariesAsync(StartDate, EndDate, Status, TravelType, Keyword, PageIndex, 9, (itineraries) =>
             {
                 App.mainWindow.LoadingHide();
-                if (p != null && p.status > 0)
+                if (itineraries != null && itineraries.status > 0)
                 {
-                    for (int i = 0; i < p.datas.Length; i++)
+                    for (int i = 0; i < itineraries.datas.Length; i++)
                     {
-                        TravelItineraryResult result = p.datas[i];
+                        TravelItineraryResult result = itineraries.datas[i];
                         result.background = statusColors[result.status];
                         result.travelTypeName = EnumUtil.GetDescription((DAL.Model.TravelType)result.travelType, true);
                         result.statusName = statusNames[result.status];
@@ -221,7 +221,7 @@ namespace SoltaTix.Pages
                     // The total is only taken from the first page, so the pager keeps its page
                     // count while paging; any change to a filter must reset to page 1 for the
                     // total to refresh.
-                    if (PageIndex == 1) pager.DataTotal = p.totalCount;
+                    if (PageIndex == 1) pager.DataTotal = itineraries.totalCount;
                 }
             }, () => App.Unlogin());
         }
