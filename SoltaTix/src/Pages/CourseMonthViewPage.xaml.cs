@@ -72,18 +72,18 @@ namespace SoltaTix.Pages
 
             // currentDate is read after the await, so the range shown is whatever it holds when
             // the request returns.
-            var date1 = this.currentDate;
-            var date2 = date1.AddMonths(1);
+            var date = this.currentDate;
+            var end = date.AddMonths(1);
             this.calendarDays = new ObservableCollection<CalendarDayInfo>();
-            for (; date1 < date2; date1 = date1.AddDays(1))
+            for (; date < end; date = date.AddDays(1))
             {
                 // Matching uses exact DateTime equality, so server dates need a zero time of day
                 // to match these midnight values. Two entries for one date make SingleOrDefault
                 // throw.
-                var dayInfo = mcsResult.SingleOrDefault(c => c.date == date1);
+                var dayInfo = mcsResult.SingleOrDefault(c => c.date == date);
                 this.calendarDays.Add(new CalendarDayInfo()
                 {
-                    day = date1,
+                    day = date,
                     Width = this.DayWidth,
                     unFinishedCourseCount = dayInfo?.unFinishedCourseCount ?? 0,
                     finishedCourseCount = dayInfo?.finishedCourseCount ?? 0,
@@ -96,8 +96,8 @@ namespace SoltaTix.Pages
             // first cell is a Sunday. A range starting on a Wednesday gets three padding cells.
             while (this.calendarDays[0].day.DayOfWeek != DayOfWeek.Sunday)
             {
-                var c = this.calendarDays[0];
-                this.calendarDays.Insert(0, new CalendarDayInfo { day = c.day.AddDays(-1), Width = this.DayWidth, isLastMonth = true });
+                var firstDay = this.calendarDays[0];
+                this.calendarDays.Insert(0, new CalendarDayInfo { day = firstDay.day.AddDays(-1), Width = this.DayWidth, isLastMonth = true });
             }
             this.calendar.ItemsSource = calendarDays;
 

@@ -47,14 +47,14 @@ namespace SoltaTix.Pages
 
             int total;
             // The page size is fixed at 10, and pageIndex is 1-based.
-            var logs = DAL.OrderManage.OrderList(pageIndex, 10, out total);
+            var orders = DAL.OrderManage.OrderList(pageIndex, 10, out total);
 
-            for (int i = 0; i < logs.Length; i++)
+            for (int i = 0; i < orders.Length; i++)
             {
-                var p = logs[i];
-                p.background = (i % 2 == 0) ? Brushes.White : Brushes.Transparent;
-                p.payStatusColor = statusColor[p.orderStatus - 1];
-                this.itemSource.Add(p);
+                var order = orders[i];
+                order.background = (i % 2 == 0) ? Brushes.White : Brushes.Transparent;
+                order.payStatusColor = statusColor[order.orderStatus - 1];
+                this.itemSource.Add(order);
             }
 
             // The total is pushed to the pager only on page 1, so later pages keep the first count

@@ -133,12 +133,12 @@ namespace SoltaTix.Pages
         {
             if (setText) return;
             DatePicker datePicker = sender as DatePicker;
-            PageDateInterface Page = FrameBox.Content as PageDateInterface;
+            PageDateInterface page = FrameBox.Content as PageDateInterface;
             // Skip a cleared picker or an unchanged date, so the same day is never loaded twice.
-            if (datePicker.SelectedDate == null || Page.date == datePicker.SelectedDate) return;
+            if (datePicker.SelectedDate == null || page.date == datePicker.SelectedDate) return;
 
-            Page.date = datePicker.SelectedDate.Value;
-            Page.loadData();
+            page.date = datePicker.SelectedDate.Value;
+            page.loadData();
         }
         #endregion
 
