@@ -533,7 +533,7 @@ namespace SoltaTix.Pages
         /// <summary>
         /// 全选项目
         /// </summary>
-        private void CheckBox_Checked(object sender, RoutedEventArgs e)
+        private void AllCheck_Click(object sender, RoutedEventArgs e)
         {
             var shoppingCart = (ShoppingCart)gridCaculate.DataContext;
             // Toggles the cart flag instead of reading the checkbox state.
