@@ -304,22 +304,22 @@ namespace SoltaTix.Pages
                 if (confirm == true)
                 {
                     App.mainWindow.LoadingShow("提交中..");
-                    var res1 = await App.admin.OrderRefundAsync(data.order.ordercode, "");
+                    var refund = await App.admin.OrderRefundAsync(data.order.ordercode, "");
                     App.mainWindow.LoadingHide();
                     // A completed refund books the full amount plus fee as settled balance.
                     // Otherwise the same sum goes to pending and balance stays 0, so exactly one
                     // of the two is non-zero.
-                    var balance = res1.completed ? (res1.refund_amount + res1.refund_fee) : 0;
+                    var balance = refund.completed ? (refund.refund_amount + refund.refund_fee) : 0;
                     // This mirrors the line above: the pending amount is zero only when the
                     // gateway reports the refund completed.
-                    var pending = res1.completed ? 0 : (res1.refund_amount + res1.refund_fee);
+                    var pending = refund.completed ? 0 : (refund.refund_amount + refund.refund_fee);
                     OrderManage.CreateBalanceLog(App.admin,
                         data.order.id.Int2Guid(),
                         OnlineOperates.Refund,
                         CategoryType.Online,
                         (OrderType)data.order.typeid,
-                        (PayID)res1.payment_id,
-                        0, balance, pending, res1.refund_fee, DateTime.Now, true);
+                        (PayID)refund.payment_id,
+                        0, balance, pending, refund.refund_fee, DateTime.Now, true);
                     MessageDialog.Show("退款", "退款成功！");
                     // The refund receipt prints twice and is marked refunded, using the order data
                     // loaded before the refund.
