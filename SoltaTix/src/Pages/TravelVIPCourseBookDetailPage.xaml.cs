@@ -62,7 +62,7 @@ namespace SoltaTix.Pages
 				{
 					this.data = result.data;
 					this.tbArriveTime.Text = string.Concat("预计到达：", this.data.order.arrivetime);
-					DateTime dateTime = DateTime.Now;
+					DateTime dateTime;
 					// The arrival time is kept as text. Only a value that parses and lies in the
 					// past turns the banner red; text that does not parse leaves it unchanged.
 					if (DateTime.TryParse(this.data.order.arrivetime, out dateTime) && DateTime.Now > dateTime)
@@ -82,11 +82,10 @@ namespace SoltaTix.Pages
 					this.tbPayedAmount.Text = string.Format("{0:N2}元", this.data.order.payedAmount);
 					this.tbCouponsAmount.Text = string.Format("{0:N2}元", this.data.order.coupons_amount);
 					this.tbRefundAmount.Text = string.Format("{0:N2}元 (手续费：{1:N2}元)", this.data.order.refund_amount, this.data.order.deduct_amount);
-					ItemsControl itemsControl = this.horseList;
 					DAL.Model.v_CrowdfundingUsers[] crowdfundingUsers = this.data.crowdfundingUsers;
 					// Each horse card shows its expiry date and is marked as expired when
 					// next_brand_resettime is before today.
-					itemsControl.ItemsSource = crowdfundingUsers == null ? null :
+					this.horseList.ItemsSource = crowdfundingUsers == null ? null :
 						from h in crowdfundingUsers
 						select new { name = string.Format("马匹「{0}」;有效期:{1:yyyy.MM.dd}{2}", h.horsename, h.next_brand_resettime, (h.next_brand_resettime < DateTime.Today ? "(已过期)" : "")) };
 					// Confirming the trip is offered only while the itinerary status is 0.
@@ -339,7 +338,7 @@ namespace SoltaTix.Pages
 			}
 			else
 			{
-				CallMulDataResult<CourseBookItemResult> courseBooks = await App.admin.GetCourseBookListByOrderAsync(this.data.order.ordercode, new Action(App.Unlogin));
+				CallMulDataResult<CourseBookItemResult> courseBooks = await App.admin.GetCourseBookListByOrderAsync(this.data.order.ordercode, App.Unlogin);
 				PrintHelper.PrintCourse(this.data.order.id, this.data.order.ordercode, this.data.order.price, courseBooks.datas, (
 					from p in this.data.orderPayments
 					select new Tuple<string, decimal, decimal>(EnumUtil.GetDescription((PayID)p.payid, true), p.value, 0m)).ToArray<Tuple<string, decimal, decimal>>(), twice, refunded);
