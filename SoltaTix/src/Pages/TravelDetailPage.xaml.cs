@@ -41,13 +41,13 @@ namespace SoltaTix.Pages
             {
                 switch (type)
                 {
-                    case 2:
+                    case (int)ProjectType.预约:
                         return "教练";
-                    case 3:
+                    case (int)ProjectType.马匹:
                         return "马匹";
-                    case 4:
+                    case (int)ProjectType.商品:
                         return "商品";
-                    case 1001:
+                    case (int)ProjectType.门票:
                         return "门票";
                     default:
                         return "预约";
@@ -92,11 +92,11 @@ namespace SoltaTix.Pages
             {
                 switch (type)
                 {
-                    case 0:
+                    case (int)RaceCrowdfindingType.骑行分摊人:
                         return "本人";
-                    case 1:
+                    case (int)RaceCrowdfindingType.营地分摊人_赠送活动:
                     // Types 1 and 2 are both shown as dependants. Anything outside 0–2 is unknown.
-                    case 2:
+                    case (int)RaceCrowdfindingType.主分摊人_赠送活动:
                         return "附属人";
                     default:
                         return "未知";

@@ -393,19 +393,19 @@ namespace SoltaTix.Pages
 			{
 				switch (type)
 				{
-					case 2:
+					case (int)ProjectType.预约:
 					{
 						return "教练";
 					}
-					case 3:
+					case (int)ProjectType.马匹:
 					{
 						return "马匹";
 					}
-					case 4:
+					case (int)ProjectType.商品:
 					{
 						return "商品";
 					}
-					case 1001:
+					case (int)ProjectType.门票:
 					{
 						return "门票";
 					}
@@ -463,12 +463,12 @@ namespace SoltaTix.Pages
 			{
 				switch (type)
 				{
-					case 0:
+					case (int)RaceCrowdfindingType.骑行分摊人:
 					{
 						return "本人";
 					}
-					case 1:
-					case 2:
+					case (int)RaceCrowdfindingType.营地分摊人_赠送活动:
+					case (int)RaceCrowdfindingType.主分摊人_赠送活动:
 					{
 						return "附属人";
 					}
