@@ -41,13 +41,13 @@ namespace SoltaTix.Pages
             {
                 switch (type)
                 {
-                    case 2:
+                    case (int)ProjectType.预约:
                         return "教练";
-                    case 3:
+                    case (int)ProjectType.马匹:
                         return "马匹";
-                    case 4:
+                    case (int)ProjectType.商品:
                         return "商品";
-                    case 1001:
+                    case (int)ProjectType.门票:
                         return "门票";
                     default:
                         return "预约";
@@ -92,11 +92,11 @@ namespace SoltaTix.Pages
             {
                 switch (type)
                 {
-                    case 0:
+                    case (int)RaceCrowdfindingType.骑行分摊人:
                         return "本人";
-                    case 1:
+                    case (int)RaceCrowdfindingType.营地分摊人_赠送活动:
                     // Types 1 and 2 are both shown as dependants. Anything outside 0–2 is unknown.
-                    case 2:
+                    case (int)RaceCrowdfindingType.主分摊人_赠送活动:
                         return "附属人";
                     default:
                         return "未知";
@@ -304,22 +304,22 @@ namespace SoltaTix.Pages
                 if (confirm == true)
                 {
                     App.mainWindow.LoadingShow("提交中..");
-                    var res1 = await App.admin.OrderRefundAsync(data.order.ordercode, "");
+                    var refund = await App.admin.OrderRefundAsync(data.order.ordercode, "");
                     App.mainWindow.LoadingHide();
                     // A completed refund books the full amount plus fee as settled balance.
                     // Otherwise the same sum goes to pending and balance stays 0, so exactly one
                     // of the two is non-zero.
-                    var balance = res1.completed ? (res1.refund_amount + res1.refund_fee) : 0;
+                    var balance = refund.completed ? (refund.refund_amount + refund.refund_fee) : 0;
                     // This mirrors the line above: the pending amount is zero only when the
                     // gateway reports the refund completed.
-                    var pending = res1.completed ? 0 : (res1.refund_amount + res1.refund_fee);
+                    var pending = refund.completed ? 0 : (refund.refund_amount + refund.refund_fee);
                     OrderManage.CreateBalanceLog(App.admin,
                         data.order.id.Int2Guid(),
                         OnlineOperates.Refund,
                         CategoryType.Online,
                         (OrderType)data.order.typeid,
-                        (PayID)res1.payment_id,
-                        0, balance, pending, res1.refund_fee, DateTime.Now, true);
+                        (PayID)refund.payment_id,
+                        0, balance, pending, refund.refund_fee, DateTime.Now, true);
                     MessageDialog.Show("退款", "退款成功！");
                     // The refund receipt prints twice and is marked refunded, using the order data
                     // loaded before the refund.
